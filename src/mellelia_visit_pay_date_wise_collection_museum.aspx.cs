@@ -1,0 +1,150 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using System.Data.SqlClient;
+using code_src;
+using System.Data.SqlTypes;
+using System.Linq;
+
+namespace visitor_emanegment
+{
+    public partial class mellelia_visit_pay_date_wise_collection_museum : System.Web.UI.Page
+    {
+        /// <summary>
+        /// Shared helper; this page uses it for the role check and for running the museum report
+        /// procedure.
+        /// </summary>
+        public utility Ou1 = new utility();
+        public tools Ot1 = new tools();
+
+        /// <summary>
+        /// Roles are checked only on the first request, not on postbacks. Admin, user, deo and pao
+        /// are allowed; anyone else goes to Error.aspx.
+        /// </summary>
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                string[] roles = System.Web.Security.Roles.GetRolesForUser();
+
+
+                if (Request.IsAuthenticated == true)
+                {
+                    if (Ou1.allow_roles(new[] { "admin", "user", "deo", "pao" }, roles) == true)
+                    {
+                        lblHeader.Text = "";
+
+                    }
+                    else
+                    {
+                        // With false, the redirect does not stop the response, so the remaining
+                        // page lifecycle still executes.
+                        Response.Redirect("Error.aspx", false);
+                    }
+                }
+                else
+                {
+                    Response.Redirect("Error.aspx", false);
+                }
+            }
+        }
+
+        protected void btn_Submit_Click(Object sender, EventArgs e)
+        {
+
+            lblHeader.Text = "";
+
+            SqlCommand cmd = new SqlCommand();
+            cmd.CommandText = "proc_mellelia_visit_pay_date_wise_collection_NEW_museum";
+            cmd.CommandType = CommandType.StoredProcedure;
+
+            // An empty text box becomes SQL NULL rather than an empty string, so the procedure
+            // receives no date instead of a blank value.
+            cmd.Parameters.AddWithValue("@pFrmDate", (txt_doa_frm.Text.Trim() != "" ? (SqlString)txt_doa_frm.Text.Trim() : SqlString.Null));
+            cmd.Parameters.AddWithValue("@pToDate", (txt_doa_to.Text.Trim() != "" ? (SqlString)txt_doa_to.Text.Trim() : SqlString.Null));
+
+
+            // Tables[0] is read directly below, so at least one result table is expected.
+            DataSet ds = Ou1.fillGridP(cmd);
+
+            if (ds.Tables[0].Rows.Count > 0)
+            {
+
+                // The label holds raw HTML for its line break, so the typed dates are HTML-encoded
+                // before being joined into it.
+                lblHeader.Text = "Report(Pay Date) of Visitors Registration Charges Collected <br/> for Visiting RB From "
+                                + HttpUtility.HtmlEncode(txt_doa_frm.Text.Trim()) + " To " + HttpUtility.HtmlEncode(txt_doa_to.Text.Trim());
+
+
+                // Set before DataBind because the footer handler, which fires during binding,
+                // casts this DataSource to DataTable.
+                mellelia1.DataSource = ds.Tables[0];
+                mellelia1.DataBind();
+
+                div_mellelia.Visible = true;
+                divprint.Visible = true;
+
+            }
+            else
+            {
+                div_mellelia.Visible = false;
+                divprint.Visible = false;
+
+                // Both panels are hidden first so a previous result does not remain on screen next
+                // to the alert.
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Data not Found');", true);
+            }
+
+        }
+
+        protected void mellelia1_ItemDataBound(object sender, RepeaterItemEventArgs e)
+        {
+
+            // Totals are computed from the full bound table only when the footer item binds.
+            if (e.Item.ItemType == ListItemType.Footer)
+            {
+                DataTable dr = (DataTable)mellelia1.DataSource;
+                if (dr.Rows.Count > 0)
+                {
+                    Label lblOnline = (Label)e.Item.FindControl("lblOnlineFooter");
+                    Label lblOffline = (Label)e.Item.FindControl("lblOfflineFooter");
+                    Label lblTotalAmount = (Label)e.Item.FindControl("lblTotalAmountFooter");
+
+                    Label lblVisitorOnline = (Label)e.Item.FindControl("lblVisitorOnlineFooter");
+                    Label lblVisitorManual = (Label)e.Item.FindControl("lblVisitorManualFooter");
+                    Label lblTotalVisitor = (Label)e.Item.FindControl("lblTotalVisitorFooter");
+
+                    var grandTotal =
+                            from k in dr.AsEnumerable()
+                            select new
+                            {
+                                visi_elec = k.Field<object>("VisitorElectronic"),
+                                electronic = k.Field<object>("Electronic"),
+                                visi_manual = k.Field<object>("VisitorManual"),
+                                manual = k.Field<object>("Manual"),
+                                visi_total = k.Field<object>("TotalVisitor"),
+                                total = k.Field<object>("TotalAmt")
+                            };
+
+                    // Each unboxing cast needs the column to be exactly double (amounts) or int
+                    // (counts); DBNull or decimal throws. Example: Manual values 20 and 30 give a
+                    // footer of 50.
+                    lblOnline.Text = grandTotal.Sum(k => (double)k.electronic).ToString();
+                    lblOffline.Text = grandTotal.Sum(k => (double)k.manual).ToString();
+                    lblTotalAmount.Text = grandTotal.Sum(k => (double)k.total).ToString();
+
+                    lblVisitorOnline.Text = grandTotal.Sum(k => (int)k.visi_elec).ToString();
+                    lblVisitorManual.Text = grandTotal.Sum(k => (int)k.visi_manual).ToString();
+                    lblTotalVisitor.Text = grandTotal.Sum(k => (int)k.visi_total).ToString();
+
+                }
+            }
+        }
+
+    }
+}

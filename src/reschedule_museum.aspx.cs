@@ -1,0 +1,294 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Data.SqlClient;
+using code_src;
+
+namespace visitor_emanegment
+{
+    public partial class reschedule_museum : System.Web.UI.Page
+    {
+        /// <summary>
+        /// Ou1 and Ot1 are created anew for each request, because a Page instance serves a single
+        /// request.
+        /// </summary>
+        public utility Ou1 = new utility();
+        public tools Ot1 = new tools();
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!(this.Page.IsPostBack))
+            {
+                String[] rolename = Roles.GetRolesForUser();
+                // Only admin and user may reschedule museum visits. Everyone else is redirected
+                // without aborting the thread.
+                if (Ou1.allow_roles(new String[] { "admin", "user" }, rolename))
+                {
+                    // Unlike reschedule.aspx, this page sets no role-based start date for
+                    // Calendarextender1.
+                    calendarButtonExtender.StartDate = DateTime.Now;
+                }
+                else
+                {
+                    Response.Redirect("Error.aspx", false);
+                }
+            }
+        }
+        protected void btn_search_Click(object sender, EventArgs e)
+        {
+            bindgridview();
+        }
+
+        public void bindgridview()
+        {
+            try
+            {
+
+                String str_select;
+                str_select = "";
+
+                SqlCommand cmd_parameter;
+                cmd_parameter = new SqlCommand();
+                // The e-mail is masked as [at]/[dot] for display. btn_reschedule_Click reverses
+                // this before mailing.
+                str_select = str_select + " select registration_no,name,replace(replace(email,'@','[at]'),'.','[dot]')email, convert(char(10),slot_date_time,103) as slot_dt,";
+                // "Jan  5 2024 10:30:00:000AM" becomes "10:30 AM": the right 15 chars, minus the 7
+                // chars ":00:000". Mobile keeps the last 10 characters.
+                str_select = str_select + " (stuff( right( convert( varchar(26),slot_date_time, 109 ),15 ), 7, 7, ' ' ))slot_nm,reverse(SUBSTRING(ltrim(reverse(vr.mob_no)),1,10)) mobile ";
+                str_select = str_select + " from visitor_request_museum vr,slot_info_museum si where vr.slot_id=si.slot_id and approval = 'True' ";
+                // The half-open range [day, day+1) selects one calendar day of museum slots.
+                str_select = str_select + " and slot_date_time >= @slot_date_time_frm and slot_date_time < @slot_date_time_upto ";
+
+                string str_dob = Ot1.getddmmyy(txt_dob.Text.Trim());
+                DateTime dt_dob = (Convert.ToDateTime(str_dob)).AddDays(+1);
+
+                cmd_parameter.Parameters.AddWithValue("@slot_date_time_frm", str_dob);
+                cmd_parameter.Parameters.AddWithValue("@slot_date_time_upto", dt_dob);
+                str_select = str_select + " order by slot_date_time ";
+
+
+                cmd_parameter.CommandText = str_select;
+
+                Int32 int_no_of_rec = Ou1.fillGridP(cmd_parameter).Tables[0].Rows.Count;
+                if (int_no_of_rec == 0)
+                {
+                    ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Data not found');", true);
+                    div_grid.Visible = false;
+                }
+                else
+                {
+                    GridView1.DataSource = Ou1.fillGridP(cmd_parameter);
+                    GridView1.DataBind();
+                    div_grid.Visible = true;
+                    div_info.Visible = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Error Occured with Data');", true);
+            }
+        }
+
+        protected void GridView_PageIndexChanging(object sender, GridViewPageEventArgs e)
+        {
+
+            // The grid is rebound on every page change, so txt_dob must still hold the search
+            // date.
+            GridView1.PageIndex = e.NewPageIndex;
+            this.bindgridview();
+        }
+
+        protected void btn_continue_Click(object sender, EventArgs e)
+        {
+            int count_true = 0;
+            try
+            {
+                // All three hidden lists are rebuilt on each Continue so no stale selection
+                // survives.
+                hid_reg_no.Value = "";
+                hid_reg_no.Value = "";
+                hid_email.Value = "";
+                hid_mob_no.Value = "";
+
+                for (int i = 0; i < GridView1.Rows.Count; i++)
+                {
+                    // Only checked rows on the visible grid page are collected.
+                    CheckBox chk = (CheckBox)GridView1.Rows[i].Cells[0].FindControl("chk_tentative");
+                    Label lbl_reg_no = (Label)GridView1.Rows[i].Cells[0].FindControl("lbl_reg_no");
+                    Label lbl_email = (Label)GridView1.Rows[i].Cells[0].FindControl("lbl_email");
+                    Label lbl_mob_no = (Label)GridView1.Rows[i].Cells[0].FindControl("lbl_mob_no");
+
+                    if (chk.Checked == true)
+                    {
+                        if (hid_reg_no.Value.Trim() == "")
+                        {
+                            hid_reg_no.Value = lbl_reg_no.Text.Trim();
+                        }
+                        else
+                        {
+                            hid_reg_no.Value = hid_reg_no.Value.Trim() + "," + lbl_reg_no.Text.Trim();
+                        }
+
+                        if (hid_email.Value.Trim() == "")
+                        {
+                            hid_email.Value = lbl_email.Text.Trim();
+                        }
+                        else if (lbl_email.Text.Trim() != "")
+                        {
+                            hid_email.Value = hid_email.Value.Trim() + "," + lbl_email.Text.Trim();
+                        }
+
+                        if (hid_mob_no.Value.Trim() == "")
+                        {
+                            hid_mob_no.Value = lbl_mob_no.Text.Trim();
+                        }
+                        else if (lbl_mob_no.Text.Trim() != "")
+                        {
+                            hid_mob_no.Value = hid_mob_no.Value.Trim() + "," + lbl_mob_no.Text.Trim();
+                        }
+
+                        count_true = count_true + 1;
+                    }
+                }
+
+                if (count_true > 0)
+                {
+                    mdl_info.Show();
+                }
+                else
+                {
+                    ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Select some rows to Reschedule Slot');", true);
+                }
+
+            }
+            catch (Exception exp)
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Error');", true);
+            }
+        }
+
+        protected void btn_reschedule_Click(object sender, EventArgs e)
+        {
+            if (Page.IsValid == false)
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Error with data');", true);
+            }
+            else
+            {
+                try
+                {
+
+                    // Each registration number gets its own SP_reschedule_museum call with no
+                    // shared transaction. A failure stops the loop, leaving earlier rows already
+                    // moved.
+                    string[] reg_no = hid_reg_no.Value.Split(',');
+
+                    bool bln_success = false;
+                    foreach (string value in reg_no)
+                    {
+                        SqlCommand cmd_parameter = new SqlCommand();
+                        cmd_parameter.CommandType = CommandType.StoredProcedure;
+                        cmd_parameter.Parameters.AddWithValue("@registration_no", value);
+                        // The 'XXX' placeholder slot makes Convert.ToInt32 throw, and the catch
+                        // reports an update error.
+                        cmd_parameter.Parameters.AddWithValue("@slot_id", Convert.ToInt32(ddl_slot.SelectedValue));
+                        // The shared connection is closed before each call so ExecuteSP starts
+                        // from a known state.
+                        Ou1.CloseCon();
+                        bln_success = Ou1.ExecuteSP("SP_reschedule_museum", cmd_parameter);
+                        if (bln_success == false)
+                        {
+                            bln_success = false;
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Error occured while updating data');", true);
+                            return;
+                        }
+                    }
+                    if (bln_success == true)
+                    {
+                        bool email_success = Ot1.reschedule_visit_museum(hid_email.Value.Trim().Replace("[at]", "@").Replace("[dot]", "."), txt_visit_date.Text.Trim(), ddl_slot.SelectedItem.Text.Trim());
+                        if (email_success == true)
+                        {
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Mail Sent');", true);
+                        }
+                        else
+                        {
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Data updated but some error occured while updating sending mail ');", true);
+                        }
+
+                        String str_mess = "";
+                        str_mess = "Your visit to Quatalor Melrazo Museum is rescheduled on " + txt_visit_date.Text.Trim() + " " + ddl_slot.SelectedItem.Text.Trim();
+                        // The SMS result is not checked. The SMS alert below depends on the e-mail
+                        // result.
+                        Ot1.sendsms(hid_mob_no.Value.Trim(), str_mess);
+                        if (email_success == false)
+                        {
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Data updated but some error occured while updating sending SMS ');", true);
+                        }
+
+                        hid_reg_no.Value = "";
+                        hid_email.Value = "";
+                        hid_mob_no.Value = "";
+                        // The selection is cleared and the grid reloaded so moved visits drop out
+                        // of the searched date.
+                        bindgridview();
+                    }
+
+                }
+                catch (Exception Ex)
+                {
+                    ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Error occured while updating data');", true);
+                }
+            }
+        }
+        protected void txt_visit_date_TextChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                // A new date reloads the museum slots and reopens the modal that the postback
+                // closed.
+                String str_visit_date = Ot1.getddmmyy(txt_visit_date.Text.Trim());
+                DateTime dt_visit_date = Convert.ToDateTime(str_visit_date);
+                DateTime dy_vis = dt_visit_date.AddDays(+1);
+                this.time(str_visit_date, dy_vis);
+                mdl_info.Show();
+            }
+            catch (Exception ex)
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Error');", true);
+            }
+        }
+
+        private void time(String str_date_visit, DateTime dt_date_visit)
+        {
+            try
+            {
+                String str_select;
+
+                str_select = " select slot_id,(stuff( right( convert( varchar(26), slot_date_time, 109 ), ";
+                str_select += " 15 ), 7, 7, ' ' ))slot_nm from slot_info_museum where slot_date_time > @frm_slot_date_time ";
+                // Only slots within the chosen day, with adminactiveidle 'false' and after today's
+                // date, are offered.
+                str_select += " and slot_date_time <  @to_slot_date_time and adminactiveidle='false' and slot_date_time > CONVERT(VARCHAR(10),GETDATE(),101) ";
+
+                SqlCommand cmd_parameter = new SqlCommand(str_select);
+                cmd_parameter.Parameters.AddWithValue("@frm_slot_date_time", str_date_visit);
+                cmd_parameter.Parameters.AddWithValue("@to_slot_date_time", dt_date_visit);
+                Ou1.bindddlP(cmd_parameter, ddl_slot, "slot_id", "slot_nm");
+                // An empty result is replaced by a single 'XXX' placeholder row.
+                if (ddl_slot.Items.Count == 0)
+                {
+                    Ou1.bindddl("select ('XXX')slot_id,('Not Available for selected Date')slot_nm", ddl_slot, "slot_id", "slot_nm");
+                }
+            }
+            catch (Exception Ex)
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Error');", true);
+            }
+        }
+
+    }
+}

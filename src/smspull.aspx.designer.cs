@@ -1,0 +1,7 @@
+namespace visitor_emanegment
+{
+    public partial class smspull
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
