@@ -24,7 +24,7 @@ namespace visitor_emanegment
         protected void lnk_request_Click(object sender, EventArgs e)
         {
             generate_ticket();
-            Response.Redirect("norsatix-visit_booking_status.aspx", false);
+            Response.Redirect("lansavia_booking_status.aspx", false);
         }
         protected void lnk_status_Click(object sender, EventArgs e)
         {

@@ -27,7 +27,7 @@ namespace ZALVALIN
 
         protected void lnk_main_Click(object sender, EventArgs e)
         {
-            Response.Redirect("lansavia.aspx");
+            Response.Redirect("~/lansavia.aspx");
         }
     }
 }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="visitor_emanegment.Global" Language="C#" %>

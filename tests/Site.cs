@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using AngleSharp.Dom;
+using AngleSharp.Html.Dom;
+using AngleSharp.Html.Parser;
+using Xunit;
+
+namespace visitor_tests
+{
+    /// <summary>Starts the whole stack once (site.sh start) on a port of its own and stops it at the end.</summary>
+    public sealed class SiteFixture : IDisposable
+    {
+        public readonly string BaseUrl;
+        readonly string root, state;
+        readonly Dictionary<string, string> env = new Dictionary<string, string>();
+
+        public SiteFixture()
+        {
+            root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+            state = Path.Combine(Path.GetTempPath(), "visitor-tests-" + Environment.ProcessId);
+            string port = Environment.GetEnvironmentVariable("TEST_SITE_PORT") ?? "18080";
+            env["SITE_PORT"] = port;
+            env["STATE_DIR"] = state;
+            BaseUrl = "http://127.0.0.1:" + port + "/";
+            Run("stop");
+            Run("start");
+        }
+
+        void Run(string verb)
+        {
+            var psi = new ProcessStartInfo("bash", Path.Combine(root, "site.sh") + " " + verb) { RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
+            using var p = Process.Start(psi);
+            string output = p.StandardOutput.ReadToEndAsync().Result + p.StandardError.ReadToEnd();
+            p.WaitForExit();
+            if (p.ExitCode != 0 && verb == "start")
+                throw new Exception("site.sh start failed: " + output + Logs());
+        }
+
+        public string Logs()
+        {
+            if (!Directory.Exists(state)) return "";
+            return string.Join("\n", Directory.GetFiles(state, "*.log").Select(f => "== " + f + "\n" + File.ReadAllText(f)));
+        }
+
+        public void Dispose() => Run("stop");
+    }
+
+    [CollectionDefinition("site")]
+    public class SiteCollection : ICollectionFixture<SiteFixture> { }
+
+    /// <summary>A browser over HTTP: keeps cookies, follows redirects, posts Web Forms back with their hidden fields.</summary>
+    public sealed class Browser
+    {
+        readonly HttpClient http;
+        readonly string baseUrl;
+        public readonly CookieContainer Cookies = new CookieContainer();
+        public Uri Url;
+        public HttpStatusCode Status;
+        public string Html;
+        public IHtmlDocument Doc;
+        public readonly List<string> Redirects = new List<string>();
+        public bool FollowRedirects = true;
+
+        public Browser(SiteFixture site)
+        {
+            baseUrl = site.BaseUrl;
+            http = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(120) };
+        }
+
+        public string Text => Doc.Body?.TextContent ?? "";
+
+        public Task Get(string path) => Send(HttpMethod.Get, new Uri(new Uri(baseUrl), path), null);
+
+        async Task Send(HttpMethod method, Uri url, HttpContent content)
+        {
+            Redirects.Clear();
+            for (int i = 0; i < 10; i++)
+            {
+                var resp = await http.SendAsync(new HttpRequestMessage(method, url) { Content = content });
+                Status = resp.StatusCode;
+                Html = await resp.Content.ReadAsStringAsync();
+                Url = url;
+                if ((int)resp.StatusCode < 300 || (int)resp.StatusCode > 399 || resp.Headers.Location == null) break;
+                url = new Uri(url, resp.Headers.Location);
+                Redirects.Add(url.AbsolutePath.TrimStart('/'));
+                if (!FollowRedirects) break;
+                method = HttpMethod.Get;
+                content = null;
+            }
+            Doc = new HtmlParser().ParseDocument(Html);
+        }
+
+        /// <summary>The element whose id is id or ends with "_" + id.</summary>
+        public IElement Find(string id) =>
+            Doc.All.FirstOrDefault(e => e.Id == id) ?? Doc.All.FirstOrDefault(e => e.Id != null && e.Id.EndsWith("_" + id));
+
+        string NameOf(string id)
+        {
+            var e = Find(id) ?? throw new Exception("no control " + id + " on " + Url + "\n" + Html);
+            return e.GetAttribute("name") ?? e.Id.Replace('_', '$');
+        }
+
+        /// <summary>The values the browser would post for the first form, as it stands.</summary>
+        List<KeyValuePair<string, string>> FormValues()
+        {
+            var form = Doc.Forms.First();
+            var values = new List<KeyValuePair<string, string>>();
+            foreach (var e in form.Elements)
+            {
+                string name = e.GetAttribute("name");
+                if (string.IsNullOrEmpty(name) || e.HasAttribute("disabled")) continue;
+                if (e is IHtmlInputElement input)
+                {
+                    string type = (input.Type ?? "text").ToLowerInvariant();
+                    if (type == "submit" || type == "button" || type == "image" || type == "file") continue;
+                    if ((type == "checkbox" || type == "radio") && !input.IsChecked) continue;
+                    values.Add(new(name, input.Value ?? (type == "checkbox" || type == "radio" ? "on" : "")));
+                }
+                else if (e is IHtmlSelectElement select)
+                {
+                    var opt = select.Options.FirstOrDefault(o => o.IsSelected) ?? select.Options.FirstOrDefault();
+                    if (opt != null) values.Add(new(name, opt.Value));
+                }
+                else if (e is IHtmlTextAreaElement area) values.Add(new(name, area.Value));
+            }
+            return values;
+        }
+
+        /// <summary>Sets a text box, list or check box by its control id (changes the current document, as typing would).</summary>
+        public Browser Set(string id, string value)
+        {
+            var e = Find(id) ?? throw new Exception("no control " + id + " on " + Url + "\n" + Html);
+            if (e is IHtmlSelectElement select)
+            {
+                var opt = select.Options.FirstOrDefault(o => o.Value == value) ?? select.Options.FirstOrDefault(o => o.Text.Trim() == value)
+                    ?? throw new Exception("no option " + value + " in " + id + ": " + string.Join(",", select.Options.Select(o => o.Value)));
+                foreach (var o in select.Options) o.IsSelected = o == opt;
+            }
+            else if (e is IHtmlInputElement input && (input.Type == "checkbox" || input.Type == "radio")) input.IsChecked = value == "true" || value == "on";
+            else if (e is IHtmlTextAreaElement area) area.Value = value;
+            else ((IHtmlInputElement)e).Value = value;
+            return this;
+        }
+
+        Task Post(List<KeyValuePair<string, string>> values)
+        {
+            var form = Doc.Forms.First();
+            string action = form.GetAttribute("action");
+            var url = string.IsNullOrEmpty(action) ? Url : new Uri(Url, action);
+            return Send(HttpMethod.Post, url, new FormUrlEncodedContent(values));
+        }
+
+        /// <summary>Clicks a submit button.</summary>
+        public Task Click(string id)
+        {
+            var values = FormValues();
+            var button = Find(id) ?? throw new Exception("no button " + id + " on " + Url + "\n" + Html);
+            string href = button.GetAttribute("href");
+            if (href != null && href.StartsWith("javascript:__doPostBack")) return DoPostBack(href.Split('\'')[1], "");
+            values.Add(new(button.GetAttribute("name"), button.GetAttribute("value") ?? ""));
+            return Post(values);
+        }
+
+        /// <summary>A __doPostBack as a link button or an AutoPostBack control makes it.</summary>
+        public Task PostBack(string eventTargetOrId, string argument = "")
+        {
+            return DoPostBack(eventTargetOrId.Contains('$') ? eventTargetOrId : NameOf(eventTargetOrId), argument);
+        }
+
+        Task DoPostBack(string target, string argument)
+        {
+            var values = FormValues().Where(kv => kv.Key != "__EVENTTARGET" && kv.Key != "__EVENTARGUMENT").ToList();
+            values.Add(new("__EVENTTARGET", target));
+            values.Add(new("__EVENTARGUMENT", argument));
+            return Post(values);
+        }
+
+        public string Cookie(string name) => Cookies.GetCookies(new Uri(baseUrl))[name]?.Value;
+    }
+}
