@@ -31,7 +31,7 @@ namespace visitor_emanegment
                 if (VisitorCount == 0)
                 {
                     param.Add("data", "Invalid_reg_no");
-                    HttpHelper.RedirectAndPOST(this.Page, "http://203.0.113.10/visitorportal/search.aspx", param);
+                    HttpHelper.RedirectAndPOST(this.Page, System.Configuration.ConfigurationManager.AppSettings["visitor_portal_url"], param);
                 }
                 else
                 {
@@ -78,7 +78,7 @@ namespace visitor_emanegment
 
                     String data_v_no = v_visitor_no.ToString();
                     param.Add("data", WebUtility.HtmlEncode(v_name) + ",~" + WebUtility.HtmlEncode(v_nationality) + ",~" + WebUtility.HtmlEncode(v_add1) + ",~"  + WebUtility.HtmlEncode(v_add2) + ",~" + WebUtility.HtmlEncode(v_state) + ",~" + WebUtility.HtmlEncode(v_passport_no) + ",~" + WebUtility.HtmlEncode(v_tel_no) + ",~" + WebUtility.HtmlEncode(v_mob_no) + ",~" + WebUtility.HtmlEncode(v_email) + ",~"  + WebUtility.HtmlEncode(data_v_no));
-                    HttpHelper.RedirectAndPOST(this.Page, "http://203.0.113.10/visitorportal/search.aspx", param);
+                    HttpHelper.RedirectAndPOST(this.Page, System.Configuration.ConfigurationManager.AppSettings["visitor_portal_url"], param);
                 }
             }
         }

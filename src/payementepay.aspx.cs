@@ -271,8 +271,8 @@ namespace visitor_emanegment
                 CurrencyType = "INR";
                 TxnType = "DOM";
                 ItemCode = "IN";
-                ResponseUrl = "https://portal.example/visit/visitgepay.aspx";
-                SuccessUrl = "https://portal.example/visit/visitgepay.aspx";
+                ResponseUrl = System.Configuration.ConfigurationManager.AppSettings["epay_response_url"];
+                SuccessUrl = System.Configuration.ConfigurationManager.AppSettings["epay_response_url"];
                 amount = amount_rt;
                 req_src = src_;
                 reg_no = Session["sn_reg_no"].ToString().Trim();
@@ -303,7 +303,7 @@ namespace visitor_emanegment
                 Thread.Sleep(500);
                 // Builds a form of the encrypted fields and posts it to the gateway from the
                 // browser.
-                HttpHelper.RedirectAndPOST(this.Page, "https://www.sbiepay.com/secure/AggregatorHostedListener", nvCollection);
+                HttpHelper.RedirectAndPOST(this.Page, System.Configuration.ConfigurationManager.AppSettings["sbi_epay_url"], nvCollection);
 
             }
             catch (Exception ex)

@@ -184,7 +184,7 @@ namespace visitor_emanegment
                 forEncryption = Ot1.Encrypt(forEncryption, Server.MapPath("key//RB-VISIT.key"));
                 myCol.Add("encdata", forEncryption);
                 myCol.Add("merchant_code", merchantcode);
-                HttpHelper.RedirectAndPOST(this.Page, "https://merchant.onlinesbi.com/merchant/merchantprelogin.htm", myCol);
+                HttpHelper.RedirectAndPOST(this.Page, System.Configuration.ConfigurationManager.AppSettings["sbi_prelogin_url"], myCol);
                 
             }
             catch (Exception ex)

@@ -106,7 +106,7 @@ namespace visitor_emanegment
                 
                     myCol.Add("encdata", forEncryption);
                     myCol.Add("merchant_code", merchantcode);
-                    HttpHelper.RedirectAndPOST(this.Page, "https://www.onlinesbi.com/merchant/merchantprelogin.htm", myCol);
+                    HttpHelper.RedirectAndPOST(this.Page, System.Configuration.ConfigurationManager.AppSettings["sbi_prelogin_admin_url"], myCol);
                 
                 
             }

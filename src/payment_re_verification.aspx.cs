@@ -336,12 +336,12 @@ namespace visitor_emanegment
                 toBeHashedString += "amount=" + amount;
                 // The return URL must point back to this page so the reply arrives as the
                 // "encdata" post that Page_Load handles.
-                toBeHashedString += "|returnurl=https://visits.example/lansavia/payment_re_verification.aspx";
+                toBeHashedString += "|returnurl=" + System.Configuration.ConfigurationManager.AppSettings["dv_return_url"];
                 // The checksum covers "rb_ref_no=…|amount=…|returnurl=…", so changing the field
                 // order or format also changes the checksum the bank checks.
                 toBeHashedString += "|checkSum=" + Ou1.MD5CalcString(toBeHashedString);
 
-                string web_url = "https://www.onlinesbi.com/thirdparties/doubleverification.htm";
+                string web_url = System.Configuration.ConfigurationManager.AppSettings["sbi_double_verification_url"];
 
                 // Encrypt the transaction string
                 toBeHashedString = Ot1.Encrypt(toBeHashedString, Server.MapPath("key//RB-VISIT.key"));

@@ -348,12 +348,12 @@ public class payment_re_verification_museum1 : System.Web.UI.Page
             NameValueCollection nvc = new NameValueCollection();
             string data = "rb_ref_no=" + reg_no + "|";
             data = data + "amount=" + amount;
-            data += "|returnurl=https://portal.example/visit/payment_re_verification.aspx";
+            data += "|returnurl=" + System.Configuration.ConfigurationManager.AppSettings["dv_return_url_museum2"];
             data = data + "|checkSum=" + Ou1.MD5CalcString(data);
             data = Ot1.Encrypt(data, Server.MapPath("key//RB-VISIT.key"));
             nvc.Add("encdata", data);
             nvc.Add("merchant_code", "MERCHANT_CODE");
-            HttpHelper.RedirectAndPOST(this.Page, "https://www.onlinesbi.com/thirdparties/doubleverification.htm", nvc);
+            HttpHelper.RedirectAndPOST(this.Page, System.Configuration.ConfigurationManager.AppSettings["sbi_double_verification_url"], nvc);
         }
         catch (Exception)
         {

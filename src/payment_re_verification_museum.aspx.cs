@@ -303,12 +303,12 @@ namespace visitor_emanegment
                 NameValueCollection v = new NameValueCollection();
                 String ClearText = "rb_ref_no=" + reg_no + "|";
                 ClearText += "amount=" + amount;
-                ClearText += "|returnurl=https://visits.example/booking/payment_re_verification.aspx";
+                ClearText += "|returnurl=" + System.Configuration.ConfigurationManager.AppSettings["dv_return_url_museum"];
                 ClearText += "|checkSum=" + Ou1.MD5CalcString(ClearText);
                 string encrypteds = Ot1.Encrypt(ClearText, Server.MapPath("key//RB-VISIT.key"));
                 v.Add("encdata", encrypteds);
                 v.Add("merchant_code", "YOUR_MERCHANT_CODE");
-                HttpHelper.RedirectAndPOST(this.Page, "https://merchant.onlinesbi.com/thirdparties/doubleverification.htm", v);
+                HttpHelper.RedirectAndPOST(this.Page, System.Configuration.ConfigurationManager.AppSettings["sbi_double_verification_merchant_url"], v);
             }
             catch (Exception ex)
             {

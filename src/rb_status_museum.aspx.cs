@@ -11,7 +11,6 @@ using System.Net.Mail;
 using System.Text;
 using System.Web.Services;
 using code_src;
-using aes;
 using AntiXss = Microsoft.Security.Application;
 namespace visitor_emanegment
 {

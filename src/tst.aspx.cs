@@ -43,8 +43,8 @@ namespace visitor_emanegment
                 string LS_toal_amount = "10";
                 string LS_ref_no = "rb/mustest4";
                 string LS_atrnumber = "NONE";
-                string LS_successURL = "https://203.0.113.5/visitor_emanegment/lansaviagepay.aspx";
-                string LS_failUrl = "https://203.0.113.5/visitor_emanegment/lansaviagepay.aspx";
+                string LS_successURL = System.Configuration.ConfigurationManager.AppSettings["tst_return_url"];
+                string LS_failUrl = System.Configuration.ConfigurationManager.AppSettings["tst_return_url"];
 
                 string salt = "YOUR_SALT";
                 Int32 iterations = 128;
@@ -67,7 +67,7 @@ namespace visitor_emanegment
                 nvc.Add("EncryptbillingDetails", LS_billingDetail);
                 nvc.Add("EncryptshippingDetais", LS_shiiping);
 
-                HttpHelper.RedirectAndPOST(this.Page, "https://test.sbiepay.com/secure/AggregatorHostedListener", nvc);
+                HttpHelper.RedirectAndPOST(this.Page, System.Configuration.ConfigurationManager.AppSettings["sbi_epay_test_url"], nvc);
             }
             catch (Exception ex)
             { }

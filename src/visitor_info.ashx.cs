@@ -11,6 +11,8 @@ namespace visitor_emanegment
 
         public void ProcessRequest(HttpContext context)
         {
+            context.Response.ContentType = "text/xml";
+            context.Response.Write(GetData(context.Request["registration_no"]).GetXml());
         }
 
         public DataSet GetData(string registration_no)

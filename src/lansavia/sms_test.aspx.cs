@@ -33,7 +33,7 @@ namespace lansavia
         {
             try
             {
-                string strURL = "https://smsgw.sms.gov.in/failsafe/HttpLink?" +
+                string strURL = System.Configuration.ConfigurationManager.AppSettings["sms_gateway_url"] + "?" +
                     "username=YOUR_USERNAME&pin=YOUR_PIN&message=" + HttpUtility.UrlEncode(txtMessage.Text.Trim()) +
                     "&mnumber=" + HttpUtility.UrlEncode(txtPhone.Text.Trim()) + "&signature=YOUR_SIGNATURE";
 
