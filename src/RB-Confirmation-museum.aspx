@@ -1,0 +1,8 @@
+<%@ Page Title="Request registered" Language="C#" MasterPageFile="~/master_museum.Master" AutoEventWireup="true" Inherits="visitor_emanegment.RB_Confirmation_museum" %>
+<asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h2>Request registered</h2>
+    <div id="div_reg_no" runat="server">
+        Your request to visit the museum has been registered with Registration No.: <span id="spn_reg_no" runat="server" style="font-weight:bold"></span>
+    </div>
+    <p>Please note the registration number: you need it, with your date of birth, to see the status of your request.</p>
+</asp:Content>

@@ -1,0 +1,31 @@
+<%@ Page Title="Booking receipt" Language="C#" MasterPageFile="~/RB_MASTER.master" AutoEventWireup="true" Inherits="visitor_emanegment.booking_receipt" %>
+<asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h2>Booking receipt</h2>
+    <table>
+        <tr>
+            <td>Registration No.</td>
+            <td><asp:Label ID="lbl_reg_no" runat="server"></asp:Label></td>
+        </tr>
+        <tr>
+            <td>Name of visitor</td>
+            <td><asp:Label ID="lbl_visitor_name" runat="server"></asp:Label></td>
+        </tr>
+        <tr>
+            <td>Date and time of visit</td>
+            <td><asp:Label ID="lbl_visit_date" runat="server"></asp:Label></td>
+        </tr>
+        <tr>
+            <td>Mode of payment</td>
+            <td><asp:Label ID="lbl_pay_mode" runat="server"></asp:Label></td>
+        </tr>
+        <tr>
+            <td>Visitors</td>
+            <td><asp:Label ID="lbl_visitor_no" runat="server"></asp:Label></td>
+        </tr>
+        <tr>
+            <td>Amount</td>
+            <td><asp:Image ID="Image1" runat="server" AlternateText="Rs." /> <asp:Label ID="lbl_amount" runat="server"></asp:Label></td>
+        </tr>
+    </table>
+    <p><asp:Label ID="lbl_msg" runat="server" ForeColor="Red"></asp:Label></p>
+</asp:Content>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="visitor_emanegment.visitor_info1" %>
