@@ -5,6 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using AngleSharp.Dom;
 using AngleSharp.Html.Dom;
@@ -32,15 +35,21 @@ namespace visitor_tests
             Run("start");
         }
 
-        void Run(string verb)
+        /// <summary>A staff account in the stack's database (site.sh adduser).</summary>
+        public void AddUser(string name, string role, string password) => Run("adduser", name, role, password);
+
+        void Run(params string[] args)
         {
-            var psi = new ProcessStartInfo("bash", Path.Combine(root, "site.sh") + " " + verb) { RedirectStandardOutput = true, RedirectStandardError = true };
+            string verb = args[0];
+            var psi = new ProcessStartInfo("bash") { RedirectStandardOutput = true, RedirectStandardError = true };
+            psi.ArgumentList.Add(Path.Combine(root, "site.sh"));
+            foreach (var a in args) psi.ArgumentList.Add(a);
             foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
             using var p = Process.Start(psi);
             string output = p.StandardOutput.ReadToEndAsync().Result + p.StandardError.ReadToEnd();
             p.WaitForExit();
-            if (p.ExitCode != 0 && verb == "start")
-                throw new Exception("site.sh start failed: " + output + Logs());
+            if (p.ExitCode != 0 && verb != "stop")
+                throw new Exception("site.sh " + verb + " failed: " + output + Logs());
         }
 
         public string Logs()
@@ -157,11 +166,43 @@ namespace visitor_tests
             return Send(HttpMethod.Post, url, new FormUrlEncodedContent(values));
         }
 
-        /// <summary>Clicks a submit button.</summary>
+        /// <summary>Types into a box and runs its onchange script as the browser would (js/pwd.js).</summary>
+        public Browser Type(string id, string value)
+        {
+            Set(id, value);
+            RunPwdScript(Find(id), "onchange");
+            return this;
+        }
+
+        public static string Sha256(string text) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text)));
+
+        /// <summary>What js/pwd.js does for a PwdEncrypt / PwdComplexity call in an element's script.</summary>
+        void RunPwdScript(IElement e, string attribute)
+        {
+            var m = Regex.Match(e.GetAttribute(attribute) ?? "", @"(PwdEncrypt|PwdComplexity)\(([^)]*)\)");
+            if (!m.Success) return;
+            var a = m.Groups[2].Value.Split(',').Select(x => x.Trim().Trim('\'')).Select(x => x == "this.id" ? e.Id : x).ToArray();
+            var source = (IHtmlInputElement)Doc.GetElementById(a[0]);
+            if (m.Groups[1].Value == "PwdComplexity")
+            {
+                string v = source.Value;
+                bool ok = v.Length >= 8 && Regex.IsMatch(v, "[A-Za-z]") && Regex.IsMatch(v, "[0-9]") && Regex.IsMatch(v, "[^A-Za-z0-9]");
+                ((IHtmlInputElement)Doc.GetElementById(a[1])).Value = ok ? "POK" : "PNOK";
+                return;
+            }
+            if (source.GetAttribute("data-pwd-mask") == source.Value) return;
+            string hash = Sha256(source.Value);
+            ((IHtmlInputElement)Doc.GetElementById(a[3])).Value = a.Length > 4 ? Sha256(hash + a[4]) : hash;
+            source.Value = new string('*', source.Value.Length);
+            source.SetAttribute("data-pwd-mask", source.Value);
+        }
+
+        /// <summary>Clicks a submit button (running its onclick password script first).</summary>
         public Task Click(string id)
         {
-            var values = FormValues();
             var button = Find(id) ?? throw new Exception("no button " + id + " on " + Url + "\n" + Html);
+            RunPwdScript(button, "onclick");
+            var values = FormValues();
             string href = button.GetAttribute("href");
             if (href != null && href.StartsWith("javascript:__doPostBack")) return DoPostBack(href.Split('\'')[1], "");
             values.Add(new(button.GetAttribute("name"), button.GetAttribute("value") ?? ""));
@@ -180,6 +221,14 @@ namespace visitor_tests
             values.Add(new("__EVENTTARGET", target));
             values.Add(new("__EVENTARGUMENT", argument));
             return Post(values);
+        }
+
+        /// <summary>Signs in on Login_verify.aspx as a member of staff.</summary>
+        public async Task SignIn(string user, string password)
+        {
+            await Get("Login_verify.aspx");
+            Set("txt_user", user).Type("txt_pwd", password);
+            await Click("btn_login");
         }
 
         public string Cookie(string name) => Cookies.GetCookies(new Uri(baseUrl))[name]?.Value;
