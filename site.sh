@@ -8,7 +8,8 @@
 #   ./site.sh test    build, then run the tests (they start and stop a stack of their own)
 # Settings (environment): SITE_PORT (8080), FCGI_PORT (SITE_PORT+1000), GATEWAY_PORT (8090), SMTP_PORT (2525),
 # SQL_PORT (14330, as in src/web.config), PG_PORT (5433), SITE_ROOT (web root, src/), STATE_DIR (.run/: pids,
-# logs, the database files, the mail received in the Maildir mail/).
+# logs, the database files, the mail received in the Maildir mail/); SITE_COPY=1 makes SITE_ROOT a fresh copy of
+# src/ whose web.config points at this stack's ports (the tests run so, beside a site started on the defaults).
 set -euo pipefail
 ROOT=$(cd "$(dirname "$0")" && pwd)
 SITE_PORT=${SITE_PORT:-8080}
@@ -42,6 +43,10 @@ as_postgres() {
 }
 
 start() {
+    if [ "${SITE_COPY:-}" = 1 ]; then
+        rm -rf "$SITE_ROOT" && mkdir -p "$(dirname "$SITE_ROOT")" && cp -a "$ROOT/src" "$SITE_ROOT"
+        sed -e "s/127.0.0.1,14330/127.0.0.1,$SQL_PORT/" -e "s/port=\"2525\"/port=\"$SMTP_PORT\"/" "$ROOT/src/web.config" > "$SITE_ROOT/web.config"
+    fi
     mkdir -p "$STATE/tmp" "$STATE/pgsock" "$SITE_ROOT/writereaddata"
     [ "$(id -u)" = 0 ] && chown postgres "$STATE/pgsock"
     # PostgreSQL: a cluster of its own under $STATE, on loopback only.

@@ -19,20 +19,57 @@ namespace visitor_tests
     /// <summary>Starts the whole stack once (site.sh start) on a port of its own and stops it at the end.</summary>
     public sealed class SiteFixture : IDisposable
     {
-        public readonly string BaseUrl;
+        public readonly string BaseUrl, GatewayUrl;
         readonly string root, state;
+        readonly int pgPort;
+        readonly HttpClient http = new HttpClient();
         readonly Dictionary<string, string> env = new Dictionary<string, string>();
 
         public SiteFixture()
         {
             root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
             state = Path.Combine(Path.GetTempPath(), "visitor-tests-" + Environment.ProcessId);
-            string port = Environment.GetEnvironmentVariable("TEST_SITE_PORT") ?? "18080";
-            env["SITE_PORT"] = port;
+            int port = int.Parse(Environment.GetEnvironmentVariable("TEST_SITE_PORT") ?? "18080");
+            env["SITE_PORT"] = port.ToString();
+            env["SQL_PORT"] = (port + 20000).ToString();
+            env["PG_PORT"] = (port + 21000).ToString();
+            env["GATEWAY_PORT"] = (port + 22000).ToString();
+            env["SMTP_PORT"] = (port + 23000).ToString();
             env["STATE_DIR"] = state;
+            env["SITE_ROOT"] = Path.Combine(state, "site");
+            env["SITE_COPY"] = "1";
             BaseUrl = "http://127.0.0.1:" + port + "/";
+            GatewayUrl = "http://127.0.0.1:" + (port + 22000) + "/";
+            pgPort = port + 21000;
             Run("stop");
             Run("start");
+        }
+
+        /// <summary>Tells the bank stand-in that the payment of this registration number is paid.</summary>
+        public void BankPays(string regNo) =>
+            http.PostAsync(GatewayUrl + "control/pay?ref=" + Uri.EscapeDataString(regNo), null).Result.EnsureSuccessStatusCode();
+
+        /// <summary>The SMS the SMS-gateway stand-in received, as its JSON text.</summary>
+        public string Sms() => http.GetStringAsync(GatewayUrl + "control/sms").Result;
+
+        /// <summary>The mails the mail sink received, as raw text.</summary>
+        public List<string> Mails()
+        {
+            string dir = Path.Combine(state, "mail", "new");
+            return Directory.Exists(dir) ? Directory.GetFiles(dir).OrderBy(File.GetLastWriteTimeUtc).Select(File.ReadAllText).ToList() : new List<string>();
+        }
+
+        /// <summary>Runs SQL in the stack's PostgreSQL (lower-case names) and returns its rows, fields split by '|'.</summary>
+        public List<string[]> Db(string sql)
+        {
+            var psi = new ProcessStartInfo("psql") { RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in new[] { "-h", "127.0.0.1", "-p", pgPort.ToString(), "-U", "postgres", "-d", "visitor", "-At", "-v", "ON_ERROR_STOP=1", "-c", sql })
+                psi.ArgumentList.Add(a);
+            using var p = Process.Start(psi);
+            string output = p.StandardOutput.ReadToEnd(), error = p.StandardError.ReadToEnd();
+            p.WaitForExit();
+            if (p.ExitCode != 0) throw new Exception(sql + ": " + error);
+            return output.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Split('|')).ToList();
         }
 
         /// <summary>A staff account in the stack's database (site.sh adduser).</summary>
@@ -58,7 +95,11 @@ namespace visitor_tests
             return string.Join("\n", Directory.GetFiles(state, "*.log").Select(f => "== " + f + "\n" + File.ReadAllText(f)));
         }
 
-        public void Dispose() => Run("stop");
+        public void Dispose()
+        {
+            Run("stop");
+            try { Directory.Delete(state, true); } catch (Exception) { }
+        }
     }
 
     [CollectionDefinition("site")]
