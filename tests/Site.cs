@@ -27,7 +27,7 @@ namespace visitor_tests
 
         public SiteFixture()
         {
-            root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+            root = Environment.GetEnvironmentVariable("VISITOR_ROOT") ?? Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
             state = Path.Combine(Path.GetTempPath(), "visitor-tests-" + Environment.ProcessId);
             int port = int.Parse(Environment.GetEnvironmentVariable("TEST_SITE_PORT") ?? "18080");
             env["SITE_PORT"] = port.ToString();
