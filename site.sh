@@ -114,6 +114,7 @@ http {
             fastcgi_index lansavia.aspx;
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
             fastcgi_param PATH_INFO "";
+            fastcgi_read_timeout 300s;
             fastcgi_pass 127.0.0.1:$FCGI_PORT;
         }
     }
@@ -128,6 +129,7 @@ NGINX
     wait_port "$SMTP_PORT" 30 "the mail sink"
     wait_port "$FCGI_PORT" 60 "fastcgi-mono-server4"
     wait_port "$SITE_PORT" 20 "nginx"
+    curl -s -m 300 -o /dev/null "http://127.0.0.1:$SITE_PORT/lansavia.aspx" || true   # Mono compiles the site
     echo "site: http://127.0.0.1:$SITE_PORT/lansavia.aspx"
 }
 

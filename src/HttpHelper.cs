@@ -12,8 +12,9 @@ namespace visitor_emanegment
     {
         /// <summary>
         /// Replaces the response with a form holding the values as hidden fields, which the
-        /// browser submits to url on load, and ends the response. Output after it is suppressed,
-        /// since under Mono a caller's catch block can swallow the abort of Response.End.
+        /// browser submits to url on load, and completes the request. Output after it is suppressed;
+        /// the page's own code runs on without an abort (Response.End's ThreadAbortException would
+        /// run callers' catch blocks, e.g. the one that drops the "UpdateAll" batch of re-verification).
         /// </summary>
         public static void RedirectAndPOST(Page page, string url, NameValueCollection data)
         {
@@ -25,12 +26,12 @@ namespace visitor_emanegment
                 sb.Append("<input type=\"hidden\" name=\"" + HttpUtility.HtmlAttributeEncode(key) +
                     "\" value=\"" + HttpUtility.HtmlAttributeEncode(data[key]) + "\" />");
             }
-            sb.Append("<noscript><input type=\"submit\" value=\"Continue\" /></noscript></form></body></html>");
+            sb.Append("<noscript><input type=\"submit\" id=\"btn_continue\" name=\"btn_continue\" value=\"Continue\" /></noscript></form></body></html>");
             page.Response.Clear();
             page.Response.Write(sb.ToString());
             page.Response.Flush();
             page.Response.SuppressContent = true;
-            page.Response.End();
+            HttpContext.Current.ApplicationInstance.CompleteRequest();
         }
     }
 }

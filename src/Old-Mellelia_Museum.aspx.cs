@@ -46,7 +46,7 @@ namespace visitor_emanegment
 
             inner_mellelia = inner_mellelia + "<table border='1'><tr><td>Approved Requests</td>" +
                       "<td>Rejected Requests</td><td>Pending Requests</td><td>Total Registration</td>" +
-                           "<td>Total Visitors(Applied)</td><td>Total Visitors(Approved)</td><tr>";
+                           "<td>Total Visitors(Applied)</td><td>Total Visitors(Approved)</td></tr>";
 
             // Each *_cnt total takes a single addition, so it equals the value shown. Only
             // tot_reg_count is read later.
@@ -167,7 +167,7 @@ namespace visitor_emanegment
                 tot_not_ + "</td><td>" +
                 not_ + "</td><td>" +
                 apr_not_ +
-                "</td><tr>";
+                "</td></tr>";
 
             inner_mellelia = inner_mellelia + "</table>";
             div_mellelia.InnerHtml = inner_mellelia;

@@ -132,6 +132,7 @@ namespace visitor_emanegment
             str = str + " name1 + (case when name2 <> '' then ','+name2 else '' end) ";
             str = str + " +(case when name3 <> '' then ','+name3 else '' end) ";
             str = str + " +(case when name4 <> '' then ','+name4 else '' end) ";
+            str = str + " +(case when name5 <> '' then ','+name5 else '' end) ";
             str = str + " +(case when name6 <> '' then ','+name6 else '' end) ";
             str = str + " +(case when name7 <> '' then ','+name7 else '' end) ";
             str = str + " +(case when name8 <> '' then ','+name8 else '' end) ";
@@ -218,7 +219,7 @@ namespace visitor_emanegment
             {
                 // lbl_reg_no.Text holds the HTML-encoded number, so these paths match the raw
                 // number only when encoding leaves it unchanged.
-                string file_name = Server.MapPath(@"~\writereaddata\" + lbl_reg_no.Text.Trim() + ".jpg");
+                string file_name = Server.MapPath("~/writereaddata/" + lbl_reg_no.Text.Trim() + ".jpg");
                 string file_name_ver = "~/writereaddata/" + lbl_reg_no.Text.Trim() + ".jpg";
                 string blank_photo = "~/images/blank_photo.jpg";
                 if (System.IO.File.Exists(file_name) == true)
@@ -230,7 +231,7 @@ namespace visitor_emanegment
                     img_photo.ImageUrl = blank_photo;
                 }
 
-                if (System.IO.File.Exists(Server.MapPath(@"~\writereaddata\" + lbl_reg_no.Text.Trim() + ".pdf")) == true)
+                if (System.IO.File.Exists(Server.MapPath("~/writereaddata/" + lbl_reg_no.Text.Trim() + ".pdf")) == true)
                 {
                     // The link swaps '/' for '_' but the existence check above does not, so the
                     // checked file and the linked file can differ when the number holds a slash.

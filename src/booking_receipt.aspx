@@ -28,4 +28,5 @@
         </tr>
     </table>
     <p><asp:Label ID="lbl_msg" runat="server" ForeColor="Red"></asp:Label></p>
+    <p><a id="lnk_finish" href="RB_Confirmation.aspx">Finish</a></p>
 </asp:Content>

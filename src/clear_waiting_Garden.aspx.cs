@@ -185,7 +185,7 @@ namespace visitor_emanegment
                     if (email.Trim() != "")
                     {
                         // The garden map PDF goes with the approval email.
-                        string path = Server.MapPath("~\\pdf\\map_garden.pdf");
+                        string path = Server.MapPath("~/pdf/map_garden.pdf");
                         Ot1.sendmail_garden(path, ds.Tables[0].Rows[record_count - 1]["registration_no"].ToString(), email, date, time,approval,name,no,pay_status,cost);
                     }
                     // Only the last 10 characters are kept, e.g. a 12-character number loses its

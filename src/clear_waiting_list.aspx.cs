@@ -173,7 +173,7 @@ namespace visitor_emanegment
             Ou1.CloseCon();
             if (email.Trim() != "")
             {
-                String srcPath = Server.MapPath("~\\pdf\\rbroute.pdf");
+                String srcPath = Server.MapPath("~/pdf/rbroute.pdf");
                 Ot1.sendmail(srcPath, ds_waiting.Tables[0].Rows[rec - 1]["registration_no"].ToString(), email, visit_date4, slot_time, approved, name, visit_count, pay_status, pay_amount);
                
             }

@@ -179,7 +179,7 @@ namespace visitor_emanegment
                     // A blank email skips the mail but still allows the SMS.
                     if (email.Trim() != "")
                     {
-                        string path = Server.MapPath("~\\pdf\\map_museum.pdf");
+                        string path = Server.MapPath("~/pdf/map_museum.pdf");
                         Ot1.sendmail_museum(path, ds.Tables[0].Rows[record_count - 1]["registration_no"].ToString(), email, date, time,approval,name,no,pay_status,cost);
                     }
                     // Only the last 10 characters are kept, e.g. a 12-character number loses its

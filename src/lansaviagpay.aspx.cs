@@ -168,7 +168,7 @@ namespace visitor_emanegment
                 }
                 else if (RB_REF_NO.Length == 17)
                 {
-                    SqlCommand cmdR = new SqlCommand(@"select 1 from payment_details
+                    SqlCommand cmdR = new SqlCommand(@"select 1 from payment_details_museum
                                          where pay_mode='M' and RegNo = @p_RegNo");
                     cmdR.Parameters.AddWithValue("@p_RegNo", RB_REF_NO);
                     DataSet dsR = Ou1.fillGridP(cmdR);

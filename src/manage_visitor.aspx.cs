@@ -171,7 +171,7 @@ namespace visitor_emanegment
             // writereaddata/<reg_no>.jpg, with a blank image when that file is absent.
             if (sStatus_code.Trim() == "N")
             {
-                String sKioskPath = Server.MapPath("~\\writereaddata\\" + lbl_reg_no.Text.Trim() + ".jpg");
+                String sKioskPath = Server.MapPath("~/writereaddata/" + lbl_reg_no.Text.Trim() + ".jpg");
                 String sKioskImage = "~/writereaddata/" + lbl_reg_no.Text.Trim() + ".jpg";
                 String sDefault = "~/images/blank_photo.jpg";
                 if (File.Exists(sKioskPath))

@@ -87,6 +87,7 @@ namespace visitor_emanegment
                 }
                 else
                 {
+                    ViewState.Remove("vw_cnt"); ViewState.Remove("vw_cnt_acc");
                     grd_mellelia.DataSource = Ou1.fillGridP(cmd);
                     grd_mellelia.DataBind();
                     div_grid.Visible = true;
@@ -115,9 +116,8 @@ namespace visitor_emanegment
                 int cntacc = 0;
                 if (e.Row.RowType == DataControlRowType.DataRow)
                 {
-                    // The totals carry on from earlier bindings because they are read back from
-                    // ViewState, so binding the grid again adds to the previous totals instead of
-                    // restarting at zero.
+                    // The totals are kept in ViewState between rows; bindgridview clears them
+                    // before each binding.
                     if (ViewState["vw_cnt"] != null)
                     {
                         cnnt = Convert.ToInt32(ViewState["vw_cnt"].ToString());

@@ -56,7 +56,7 @@
             <asp:GridView ID="grdReport" runat="server" AutoGenerateColumns="false" ShowFooter="true" OnRowDataBound="grdReport_RowDataBound">
                 <Columns>
                     <asp:BoundField HeaderText="Sr. No." DataField="srno" />
-                    <asp:BoundField HeaderText="Payment Date" DataField="pay_date" FooterText="Total" />
+                    <asp:BoundField HeaderText="Payment Date" DataField="payment_date" FooterText="Total" />
                     <asp:TemplateField HeaderText="Adults">
                         <ItemTemplate><%# Eval("adult") %></ItemTemplate>
                         <FooterTemplate><asp:Label ID="lbladultFooter" runat="server"></asp:Label></FooterTemplate>

@@ -103,7 +103,7 @@ namespace visitor_emanegment
             // Splitting an empty string gives one empty element, not an empty array.
             string[] opArr = _by.Split(',');
             Ou1.CloseCon();
-            string melleliaStr = "<table border='1'><tr><td>Date of Visit</td><td>Approved Requests</td><td>Rejected Requests</td><td>Pending Requests</td><td>Total Registration</td><td>Total Visitors(Applied)</td><td>Total Visitors(Approved)</td><tr>";
+            string melleliaStr = "<table border='1'><tr><td>Date of Visit</td><td>Approved Requests</td><td>Rejected Requests</td><td>Pending Requests</td><td>Total Registration</td><td>Total Visitors(Applied)</td><td>Total Visitors(Approved)</td></tr>";
 
             int cnt_total_approveds = 0;
             int cnt_total_pendings = 0;
@@ -267,13 +267,12 @@ namespace visitor_emanegment
                 cnt_total_pendings = cnt_total_pending + cnt_total_pendings;
 
 
-                // Each row ends by opening a new tr rather than closing one. The date cell is
-                // inserted without encoding.
-                melleliaStr = melleliaStr + "<tr><td>" + dt.Trim() + "</td><td>" + cnt_total_approved + "</td><td>" + cnt_total_rejected + "</td><td>" + cnt_total_pending + "</td><td>" + cnt_total + "</td><td>" + cnt_total_visitor + "</td><td>" + cnt_total_visitor_approved + "</td><tr>";
+                // The date cell is inserted without encoding.
+                melleliaStr = melleliaStr + "<tr><td>" + dt.Trim() + "</td><td>" + cnt_total_approved + "</td><td>" + cnt_total_rejected + "</td><td>" + cnt_total_pending + "</td><td>" + cnt_total + "</td><td>" + cnt_total_visitor + "</td><td>" + cnt_total_visitor_approved + "</td></tr>";
             }
 
             // The final row holds the range totals, with an empty date cell.
-            melleliaStr = melleliaStr + "<tr><td></td><td>" + cnt_total_approveds + "</td><td>" + cnt_total_rejecteds + "</td><td>" + cnt_total_pendings + "</td><td>" + cnt_total_visitors + "</td> <td>" + cnt_total_visitor_applied + "</td> <td>" + cnt_total_visitors_approved + "</td> <tr> </table>";
+            melleliaStr = melleliaStr + "<tr><td></td><td>" + cnt_total_approveds + "</td><td>" + cnt_total_rejecteds + "</td><td>" + cnt_total_pendings + "</td><td>" + cnt_total_visitors + "</td> <td>" + cnt_total_visitor_applied + "</td> <td>" + cnt_total_visitors_approved + "</td> </tr> </table>";
             div_mellelia.InnerHtml = melleliaStr;
             // Whether the report is shown depends only on the total number of registrations; with
             // none, the info panel and an alert are shown instead.

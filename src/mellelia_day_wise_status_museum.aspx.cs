@@ -78,7 +78,7 @@ namespace visitor_emanegment
             strnormal += "<td>Total Registration</td>";
             strnormal += "<td>Total Visitors(Applied)</td>";
             strnormal += "<td>Total Visitors(Approved)</td>";
-            strnormal += "<tr>";
+            strnormal += "</tr>";
 
             int tot_app = 0;
             int tot_rej = 0;
@@ -220,7 +220,7 @@ namespace visitor_emanegment
                 strnormal += "<td>" + cnt.ToString() + "</td>";
                 strnormal += "<td>" + cntvis.ToString() + "</td>";
                 strnormal += "<td>" + cntvisapp.ToString() + "</td>";
-                strnormal += "<tr>";
+                strnormal += "</tr>";
             }
 
             strnormal += "<tr>";
@@ -232,7 +232,7 @@ namespace visitor_emanegment
             strnormal += "<td>" + tot_vis.ToString() + "</td> ";
             strnormal += "<td>" + tot_vis_app.ToString() + "</td> ";
             // The first cell is blank so the totals line up under the count columns.
-            strnormal += "<tr> </table>";
+            strnormal += "</tr> </table>";
             div_mellelia.InnerHtml = strnormal;
 
             // Visibility depends only on the total of paid requests; a range with slots but no

@@ -83,6 +83,7 @@ namespace visitor_emanegment
             strsql += " name1 + (case when name2 <> '' then ','+name2 else '' end) ";
             strsql += " +(case when name3 <> '' then ','+name3 else '' end) ";
             strsql += " +(case when name4 <> '' then ','+name4 else '' end) ";
+            strsql += " +(case when name5 <> '' then ','+name5 else '' end) ";
             strsql += " +(case when name6 <> '' then ','+name6 else '' end) ";
             strsql += " +(case when name7 <> '' then ','+name7 else '' end) ";
             strsql += " +(case when name8 <> '' then ','+name8 else '' end) ";
@@ -90,7 +91,7 @@ namespace visitor_emanegment
             strsql += " +(case when name10 <> '' then ','+name10 else '' end) accompanied_person, ";
             strsql += " (select district_name from district_info where district_code=district)district, ";
             strsql += " (case when tel_no='' then mob_no else (mob_no  + ',' + tel_no) end)contact, ";
-            strsql += " isnull((select status_code from visitor_identity where reg_no=registration_no),'N')status_code, ";
+            strsql += " isnull((select status_code from visitor_identity" + (lnk_btn.CommandName.Trim().Length == 17 ? "_museum" : "") + " where reg_no=registration_no),'N')status_code, ";
             strsql += " (case when nationality = 'I' then 'Indian' else 'Foreigner' end)nation,veh_no, ";
             strsql += " (case when visting_option='B' then 'Both' else ";
             strsql += " (case when visting_option='G' then 'Garden' else 'museum' end)end)options ";

@@ -118,7 +118,10 @@ namespace visitor_emanegment
                     string strmail = "";
                     string strwaiting = "F";
                     int waititng = 0;
-                    status1 = Ot1.sendmail(strmail, reg_no, email, date, time, status_sent, name, noof_person,strwaiting,waititng);
+                    if (ddl_visit_type.SelectedValue == "M")
+                        status1 = Ot1.sendmail_museum(strmail, reg_no, email, date, time, status_sent, name, noof_person, strwaiting, waititng);
+                    else
+                        status1 = Ot1.sendmail(strmail, reg_no, email, date, time, status_sent, name, noof_person,strwaiting,waititng);
 
                     if (!status1)
                     {

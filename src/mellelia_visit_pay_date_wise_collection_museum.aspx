@@ -72,7 +72,7 @@
                 <ItemTemplate>
                         <tr>
                             <td><%# Eval("srno") %></td>
-                            <td><%# Eval("pay_date") %></td>
+                            <td><%# Eval("payment_date") %></td>
                             <td><%# Eval("VisitorElectronic") %></td>
                             <td><%# Eval("Electronic") %></td>
                             <td><%# Eval("VisitorManual") %></td>

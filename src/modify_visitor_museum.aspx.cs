@@ -157,7 +157,7 @@ namespace visitor_emanegment
                 string path; // physical path
                 string path1;  // virtual path
 
-                path = Server.MapPath("~\\writereaddata\\" + lbl_reg_no.Text.Trim() + ".jpg");
+                path = Server.MapPath("~/writereaddata/" + lbl_reg_no.Text.Trim() + ".jpg");
                 path1 = "~/writereaddata/" + lbl_reg_no.Text.Trim() + ".jpg";
                 string path2 = "~/images/blank_photo.jpg";
 

@@ -23,7 +23,7 @@ namespace visitor_emanegment
             { }
             else
             {
-                Response.Redirect("Error.aspx",false);
+                Response.Redirect("Error.aspx");
             }
         }
 

@@ -23,7 +23,7 @@ namespace visitor_emanegment
             { }
             else
             {
-                Response.Redirect("Error.aspx",false);
+                Response.Redirect("Error.aspx");
             }
           
         }
@@ -34,7 +34,7 @@ namespace visitor_emanegment
             {
                 String qry = " select row_number() over(order by registration_no)srno,pay_status, ";
                 qry += " pay_mode,registration_no,name,convert(char,slot_date_time,103)visit_date ";
-                qry += " from visitor_request_museum vr join slot_info si on vr.slot_id=si.slot_id ";
+                qry += " from visitor_request_museum vr join slot_info_museum si on vr.slot_id=si.slot_id ";
                 qry += " join payment_details_museum pd on vr.registration_no=pd.regno ";
                 qry += " where approval <> 0 and pay_status in ('P','F') and pay_mode='M' ";
 

@@ -38,8 +38,7 @@
                     <tr>
                         <td></td>
                         <td>
-                            <input type="button" id="btn_make_payment" value="Make payment" onclick="makePayment();" />
-                            <asp:Button ID="btn_pay" runat="server" Text="Record cash payment" CausesValidation="false" OnClick="btn_pay_Click" />
+                            <input type="button" id="btn_pay" value="Make payment" onclick="makePayment();" />
                             <asp:Button ID="btn_cancel" runat="server" Text="Cancel" CausesValidation="false" OnClick="btn_cancel_Click" />
                         </td>
                     </tr>
@@ -47,9 +46,6 @@
             </div>
             <asp:Label ID="lbl_msg" runat="server" ForeColor="Red"></asp:Label>
         </ContentTemplate>
-        <Triggers>
-            <asp:PostBackTrigger ControlID="btn_pay" />
-        </Triggers>
     </asp:UpdatePanel>
     <asp:UpdateProgress ID="UpdateProgress1" runat="server" AssociatedUpdatePanelID="UP1">
         <ProgressTemplate>Please wait...</ProgressTemplate>
@@ -64,19 +60,19 @@
             var amount = textOf('<%= lbl_cost.ClientID %>');
             var mode = document.getElementById('<%= ddl_paymode.ClientID %>').value;
             var response = document.getElementById('txt_terminal_response').value;
-            document.getElementById('btn_make_payment').disabled = true;
+            document.getElementById('btn_pay').disabled = true;
             PageMethods.payment(response, regno, amount, mode, paymentDone, paymentFailed);
         }
         function paymentDone(result) {
             document.getElementById('<%= lbl_msg.ClientID %>').innerHTML = result;
-            document.getElementById('btn_make_payment').disabled = false;
+            document.getElementById('btn_pay').disabled = false;
             if (result == 'Payment Success.') {
                 window.open('offline_payment_receipt_museum.aspx', 'new', 'width=700,height=600,location=no,menubar=no,status=no,toolbar=yes,scrollbars=yes,resizable=yes,left=600,top=50');
             }
         }
         function paymentFailed(error) {
             document.getElementById('<%= lbl_msg.ClientID %>').innerHTML = 'Error Occured while payment';
-            document.getElementById('btn_make_payment').disabled = false;
+            document.getElementById('btn_pay').disabled = false;
         }
     </script>
 </asp:Content>

@@ -66,7 +66,7 @@ namespace visitor_emanegment
 
                     // Every upload uses one fixed file name, so a new upload replaces the last,
                     // and two admins importing at the same time overwrite each other.
-                    string save_path_xml = Server.MapPath(@"~\writereaddata\LANSAVIA.XML");
+                    string save_path_xml = Server.MapPath("~/writereaddata/LANSAVIA.XML");
 
                     if (File.Exists(save_path_xml))
                     {
@@ -89,7 +89,7 @@ namespace visitor_emanegment
 
                 // This runs even when nothing was uploaded, so submitting without a file imports
                 // the file left from the last upload.
-                string save_path_xml_read = Server.MapPath(@"~\writereaddata\LANSAVIA.XML");
+                string save_path_xml_read = Server.MapPath("~/writereaddata/LANSAVIA.XML");
                 string all_str_xml = string.Empty;
 
                 if (File.Exists(save_path_xml_read))

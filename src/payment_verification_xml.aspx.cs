@@ -60,7 +60,7 @@ namespace visitor_emanegment
                     // It must be filtered the same way as when the file was saved, or the path
                     // will not match and nothing is imported.
                     f_name = Ot1.filter_alfa_numeric(client_id + f_name);
-                    XML_path = Server.MapPath(@"~\writereaddata\" + f_name);
+                    XML_path = Server.MapPath("~/writereaddata/" + f_name);
 
                     //// get data from xml file
                     string all_str_xml = string.Empty;
@@ -164,7 +164,7 @@ namespace visitor_emanegment
                     // and filtering removes path characters before the name is used in MapPath.
                     f_name = Ot1.filter_alfa_numeric(client_id + f_name);
 
-                    string save_path_xml = Server.MapPath(@"~\writereaddata\" + f_name);
+                    string save_path_xml = Server.MapPath("~/writereaddata/" + f_name);
 
                     upXML.PostedFile.SaveAs(save_path_xml);
                     // This value is computed but not used.

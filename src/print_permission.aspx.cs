@@ -44,19 +44,20 @@ namespace visitor_emanegment
             string registration_number = Session["sn_reg_no"].ToString().Trim();
 
             string cmdTxt=string.Empty;
-            // A 17-character registration number is read from the museum tables; any other length
-            // uses the visitor tables.
+            // A 17-character registration number is read from the garden tables when it holds GRD,
+            // else from the museum tables; any other length uses the visitor tables.
+            string site = registration_number.Length != 17 ? "" : registration_number.Contains("GRD") ? "_garden" : "_museum";
             if (registration_number.Length == 17)
             {
               // Style 109 with right(...,15) and stuff(...,7,7,' ') keeps the hour, minute and
               // AM/PM, for example "10:30:00:000AM" becomes "10:30 AM".
               cmdTxt = " select (select+ ltrim((stuff(right( convert( varchar(26), slot_date_time, 109 ),15 ), 7, 7, ' ' ))) ";
-                cmdTxt += " from slot_info_museum where slot_id = vr.slot_id)time , ";
-                cmdTxt += " (select convert(varchar,slot_date_time,103) from slot_info_museum where slot_id = vr.slot_id)date_visit , ";
+                cmdTxt += " from slot_info" + site + " where slot_id = vr.slot_id)time , ";
+                cmdTxt += " (select convert(varchar,slot_date_time,103) from slot_info" + site + " where slot_id = vr.slot_id)date_visit , ";
                
                 cmdTxt += " name,convert(char,entry_date,106)date,(case when approval='True' then ";
                 cmdTxt += " 'Approved' else  (case when approval='False' then 'Rejected' else 'Under process' ";
-                cmdTxt += " end)end)status,visitor_no  from visitor_request_museum vr  where registration_no = @registration_no ";
+                cmdTxt += " end)end)status,visitor_no  from visitor_request" + site + " vr  where registration_no = @registration_no ";
             }
             else {
 				 cmdTxt = " select (select+ ltrim((stuff(right( convert( varchar(26), slot_date_time, 109 ),15 ), 7, 7, ' ' ))) ";
@@ -98,18 +99,17 @@ namespace visitor_emanegment
                 }
                 if (today_status == "Approved")
                 {
-                    // This second query always reads visitor_request and slot_info, even for
-                    // museum numbers, so museum bookings get no row and pay_status stays empty.
+                    // This second query reads the tables of the number's site.
                     string cmdTxt2 = @" select visitor_no,name,email,
 	                                     (select+ ltrim((stuff(right( convert( varchar(26), slot_date_time, 109 ),15 ), 7, 7, ' ' )))
-		                                 from slot_info where slot_id = vr.slot_id)time , 
+		                                 from slot_info" + site + @" where slot_id = vr.slot_id)time , 
 	                                     mob_no,tel_no, 
                                          (select rtrim(convert(char,slot_date_time,103)))date,
                                          isnull(pd.pay_status,'P') pay_status,
                                          isnull(pd.adult,0) adult_person
-                                         from visitor_request vr inner join slot_info si 
+                                         from visitor_request" + site + @" vr inner join slot_info" + site + @" si 
 		                                 on si.slot_id = vr.slot_id 
-	                                     left join payment_details pd
+	                                     left join payment_details" + site + @" pd
 	                                     on vr.registration_no=pd.RegNo
                                          where registration_no = @registration_no";
 
@@ -125,7 +125,11 @@ namespace visitor_emanegment
                     }
 
                     Ou2.CloseCon();
-                    if (registration_number.Length == 17)
+                    if (site == "_garden")
+                    {
+                        div_permission.InnerHtml = Ot1.approve_letter_garden(reg_no, visit_date, time1, visitor_name, visitor_no, false, pay_status, Ot1.cal_cost_garden(registration_number));
+                    }
+                    else if (registration_number.Length == 17)
                     {
                         div_permission.InnerHtml = Ot1.approve_letter_museum(reg_no, visit_date, time1, visitor_name, visitor_no, false, pay_status, Ot1.cal_cost_museum(registration_number));
                     }

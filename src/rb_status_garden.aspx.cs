@@ -75,7 +75,7 @@ public class rb_status_garden : System.Web.UI.Page
             string query = " select visitor_no,name,email,(select+ ltrim((stuff(right( convert( varchar(26), slot_date_time, 109 ),15 ), 7, 7, ' ' ))) ";
             query += " from slot_info_garden where slot_id = vr.slot_id)time , ";
             query += " (select rtrim(convert(char,slot_date_time,103)))date ";
-            query += " from visitor_request vr,slot_info si ";
+            query += " from visitor_request_garden vr,slot_info_garden si ";
             query += " where si.slot_id = vr.slot_id and registration_no=@registration_no ";
             SqlCommand cmd1 = new SqlCommand(query);
             cmd1.Parameters.AddWithValue("@registration_no", reg_no);
@@ -129,7 +129,7 @@ public class rb_status_garden : System.Web.UI.Page
         {
             string query = @" select (select ltrim((stuff(right( convert( varchar(26), slot_date_time, 109 ),15 ), 7, 7, ' ' ))) 
             from slot_info_garden where slot_id = vr.slot_id)time , 
-            (select convert(varchar,slot_date_time,103) from slot_info where slot_id = vr.slot_id)date_visit , 
+            (select convert(varchar,slot_date_time,103) from slot_info_garden where slot_id = vr.slot_id)date_visit , 
             name,convert(char,entry_date,106)date,(case when approval='True' then 
             'Approved' else  (case when approval='False' then 'Rejected' else 
             (case when iswaiting = 'true' then 'Waiting' else

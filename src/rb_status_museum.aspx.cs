@@ -57,7 +57,7 @@ namespace visitor_emanegment
                 string str_cmd = @" select visitor_no,name,email,(select+ ltrim((stuff(right( convert( varchar(26), slot_date_time, 109 ),15 ), 7, 7, ' ' ))) ";
                 str_cmd += " from slot_info_museum where slot_id = vr.slot_id)time , ";
                 str_cmd += " (select rtrim(convert(char,slot_date_time,103)))date ";
-                str_cmd += " from visitor_request vr,slot_info si ";
+                str_cmd += " from visitor_request_museum vr,slot_info_museum si ";
                 str_cmd += " where si.slot_id = vr.slot_id and registration_no=@registration_no ";
                 SqlCommand cmd = new SqlCommand(str_cmd);
                 cmd.Parameters.AddWithValue("@registration_no", reg_no);
@@ -120,7 +120,7 @@ namespace visitor_emanegment
             // Rejected, and anything else is Under process.
             string str_cmd = @" select (select ltrim((stuff(right( convert( varchar(26), slot_date_time, 109 ),15 ), 7, 7, ' ' ))) 
             from slot_info_museum where slot_id = vr.slot_id)time , 
-            (select convert(varchar,slot_date_time,103) from slot_info where slot_id = vr.slot_id)date_visit , 
+            (select convert(varchar,slot_date_time,103) from slot_info_museum where slot_id = vr.slot_id)date_visit , 
             name,convert(char,entry_date,106)date,(case when approval='True' then 
             'Approved' else  (case when approval='False' then 'Rejected' else 
             (case when iswaiting = 'true' then 'Waiting' else

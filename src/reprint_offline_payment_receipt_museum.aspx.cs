@@ -51,7 +51,7 @@ namespace visitor_emanegment
             {
                 String str_select = " select row_number() over(order by registration_no)srno,pay_status, ";
                 str_select += " pay_mode,registration_no,name,convert(char,slot_date_time,103)visit_date ";
-                str_select += " from visitor_request_museum vr join slot_info si on vr.slot_id=si.slot_id ";
+                str_select += " from visitor_request_museum vr join slot_info_museum si on vr.slot_id=si.slot_id ";
                 str_select += " join payment_details_museum pd on vr.registration_no=pd.regno ";
                 // Only approved bookings with pay_status 'S' and pay_mode 'M' are listed. Without
                 // these filters unpaid or differently paid bookings could be reprinted.

@@ -236,12 +236,11 @@ namespace visitor_emanegment
 
                         String str_mess = "";
                         str_mess = "Your visit to Quatalor Melrazo is rescheduled on " + txt_visit_date.Text.Trim() + " " + ddl_slot.SelectedItem.Text.Trim();
-                        // The SMS goes to the comma-joined mobile list. Its result is not
-                        // captured, and the SMS alert below depends on the e-mail result.
-                        Ot1.sendsms(hid_mob_no.Value.Trim(), str_mess);
-                        if (email_success == false)
+                        // The SMS goes to the comma-joined mobile list; the SMS alert below depends on its result.
+                        bool sms_success = Ot1.sendsms(hid_mob_no.Value.Trim(), str_mess);
+                        if (sms_success == false)
                         {
-                            ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Data updated but some error occured while updating sending SMS ');", true);
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "sms", "alert('Data updated but some error occured while updating sending SMS ');", true);
                         }
 
                         hid_reg_no.Value = "";

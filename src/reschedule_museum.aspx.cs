@@ -221,12 +221,11 @@ namespace visitor_emanegment
 
                         String str_mess = "";
                         str_mess = "Your visit to Quatalor Melrazo Museum is rescheduled on " + txt_visit_date.Text.Trim() + " " + ddl_slot.SelectedItem.Text.Trim();
-                        // The SMS result is not checked. The SMS alert below depends on the e-mail
-                        // result.
-                        Ot1.sendsms(hid_mob_no.Value.Trim(), str_mess);
-                        if (email_success == false)
+                        // The SMS alert below depends on the SMS result.
+                        bool sms_success = Ot1.sendsms(hid_mob_no.Value.Trim(), str_mess);
+                        if (sms_success == false)
                         {
-                            ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('Data updated but some error occured while updating sending SMS ');", true);
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "sms", "alert('Data updated but some error occured while updating sending SMS ');", true);
                         }
 
                         hid_reg_no.Value = "";

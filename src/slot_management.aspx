@@ -17,7 +17,7 @@
         </tr>
         <tr id="trGrid" runat="server" visible="false">
             <td colspan="2">
-                <asp:Repeater ID="melleliaData" runat="server" OnItemDataBound="melleliaData_ItemDataBound">
+                <asp:Repeater ID="melleliaData" runat="server" ClientIDMode="Predictable" OnItemDataBound="melleliaData_ItemDataBound">
                     <HeaderTemplate>
                         <table border="1" cellpadding="3">
                             <tr>

@@ -29,9 +29,9 @@ namespace visitor_emanegment
                 cmd.CommandType = CommandType.StoredProcedure;
 
                 cmd.Parameters.AddWithValue("@mobno", LS_sender);
-                if (LS_msg.Substring(0, 7).ToLower() == "lansavia".ToLower())
+                if (LS_msg.Substring(0, 8).ToLower() == "lansavia".ToLower())
                 {
-                    LS_msg = LS_msg.Substring(0, 7).ToLower().Replace("lansavia", LS_msg.Substring(8, LS_msg.Length - 8));
+                    LS_msg = LS_msg.Substring(0, 8).ToLower().Replace("lansavia", LS_msg.Substring(8, LS_msg.Length - 8));
                 }
                 else
                     LS_msg = "Invalid Message";

@@ -19,7 +19,7 @@ namespace visitor_tests
     /// <summary>Starts the whole stack once (site.sh start) on a port of its own and stops it at the end.</summary>
     public sealed class SiteFixture : IDisposable
     {
-        public readonly string BaseUrl, GatewayUrl;
+        public readonly string BaseUrl, GatewayUrl, SiteRoot;
         readonly string root, state;
         readonly int pgPort;
         readonly HttpClient http = new HttpClient();
@@ -36,7 +36,7 @@ namespace visitor_tests
             env["GATEWAY_PORT"] = (port + 22000).ToString();
             env["SMTP_PORT"] = (port + 23000).ToString();
             env["STATE_DIR"] = state;
-            env["SITE_ROOT"] = Path.Combine(state, "site");
+            env["SITE_ROOT"] = SiteRoot = Path.Combine(state, "site");
             env["SITE_COPY"] = "1";
             BaseUrl = "http://127.0.0.1:" + port + "/";
             GatewayUrl = "http://127.0.0.1:" + (port + 22000) + "/";
@@ -171,7 +171,7 @@ namespace visitor_tests
                     string type = (input.Type ?? "text").ToLowerInvariant();
                     if (type == "submit" || type == "button" || type == "image" || type == "file") continue;
                     if ((type == "checkbox" || type == "radio") && !input.IsChecked) continue;
-                    values.Add(new(name, input.Value ?? (type == "checkbox" || type == "radio" ? "on" : "")));
+                    values.Add(new(name, type == "checkbox" || type == "radio" ? input.GetAttribute("value") ?? "on" : input.Value ?? ""));
                 }
                 else if (e is IHtmlSelectElement select)
                 {

@@ -1,8 +1,9 @@
 -- Records a counter payment of a staff booking that is not yet paid. Either staff take cash
 -- (@p_pay_status, S by default) or the counter's payment terminal answers (@responseCode, its
--- text, is kept; @payment_action 00 = approved, else failed). @p_pay_mode is the mode used
--- (M cash by staff, C card, H cash on the terminal). The time of recording is stored as the
--- payment date; @p_pay_date (the page's date) and @visit_type (2 = museum) are not needed.
+-- text with the RRN, is kept; @payment_action 00 = approved: paid, else the booking stays unpaid so
+-- the cashier can try again). pay_mode stays M (counter), which the counter, failed-transaction
+-- and reprint pages look for; @p_pay_mode (C card, H cash on the terminal), @p_pay_date (the
+-- page's date; the time of recording is stored) and @visit_type (2 = museum) are not stored.
 CREATE PROCEDURE dbo.proc_offline_payment_museum
     @p_RegNo varchar(20),
     @p_amount_received float,
@@ -15,12 +16,11 @@ CREATE PROCEDURE dbo.proc_offline_payment_museum
 AS
 BEGIN
     SET NOCOUNT ON;
-    DECLARE @st char(1) = CASE WHEN @payment_action IS NULL THEN isnull(@p_pay_status, 'S')
-                               WHEN @payment_action = '00' THEN 'S' ELSE 'F' END;
+    DECLARE @st char(1) = CASE WHEN isnull(@payment_action, '00') = '00' THEN isnull(@p_pay_status, 'S') END;
     UPDATE dbo.payment_details_museum
-    SET pay_mode = @p_pay_mode, pay_status = @st,
-        amount_received = CASE WHEN @st = 'S' THEN @p_amount_received END,
-        pay_date = getdate(), bank_ref_no = isnull(@responseCode, bank_ref_no)
+    SET pay_status = isnull(@st, pay_status),
+        amount_received = CASE WHEN @st IS NULL THEN amount_received ELSE @p_amount_received END,
+        pay_date = CASE WHEN @st IS NULL THEN pay_date ELSE getdate() END, bank_ref_no = isnull(@responseCode, bank_ref_no)
     WHERE RegNo = @p_RegNo AND pay_status <> 'S';
     IF @@ROWCOUNT = 0 RAISERROR('No unpaid booking with registration number %s', 16, 1, @p_RegNo);
 END

@@ -1,5 +1,5 @@
--- Saves the visitor details edited by staff (manage_visitor.aspx). A NULL @p_dob keeps the stored
--- date of birth. Fails when the district is not one of the state's or the number is unknown.
+-- Saves the visitor details edited by staff (manage_visitor.aspx); a NULL @p_dob (empty box) clears the date
+-- of birth. Fails when the district is not one of the state's or the number is unknown.
 CREATE PROCEDURE dbo.proc_visitor_request_update
     @p_registration_no varchar(20),
     @p_name nvarchar(100),
@@ -21,7 +21,7 @@ BEGIN
         RETURN;
     END
     UPDATE dbo.visitor_request
-    SET name = @p_name, dob = isnull(@p_dob, dob), address1 = @p_address1, address2 = @p_address2,
+    SET name = @p_name, dob = @p_dob, address1 = @p_address1, address2 = @p_address2,
         state = @p_state, district = @p_district, email = @p_email, mob_no = @p_mob_no,
         tel_no = @p_tel_no, veh_no = @p_veh_no
     WHERE registration_no = @p_registration_no;

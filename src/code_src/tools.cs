@@ -203,6 +203,12 @@ namespace code_src
             return letter("Museum Visit", reg_no, date, time, name, persons, pay_status, cost);
         }
 
+        /// <summary>As approve_letter, for a garden visit.</summary>
+        public string approve_letter_garden(string reg_no, string date, string time, string name, string persons, bool waiting, string pay_status, int cost)
+        {
+            return letter("Garden Visit", reg_no, date, time, name, persons, pay_status, cost);
+        }
+
         private string letter(string what, string reg_no, string date, string time, string name, string persons, string pay_status, int cost)
         {
             string html = "<h3>Permission Letter: " + what + "</h3><p>Registration No.: " + reg_no + "<br />Name: " + name +

@@ -1,5 +1,5 @@
 // Local stand-in for the bank's payment gateways (merchant pre-login, ePay aggregator, double
-// verification) and the SMS gateway, for local runs and tests only. State is kept in memory:
+// verification), the SMS gateway and the visitor portal, for local runs and tests only. State is kept in memory:
 // every payment is answered failed unless POST /control/pay?ref=<registration no> marked it paid.
 // Answers to the site go back through the browser as auto-submitting HTML forms.
 using System.Collections.Concurrent;
@@ -76,6 +76,11 @@ app.MapPost("/secure/AggregatorHostedListener", async (HttpRequest r) =>
     return AutoPost(ok ? t[6] : t[7], Aes(EpayKey("EpayResponseKey", "YOUR_EPAYMENT_AES_KEY"), ans, true));
 });
 
+// Visitor portal (NORSATIX-iftifacalendar.aspx posts data=<visitor fields or Invalid_reg_no>): shows what it was posted.
+app.MapPost("/visitorportal/search.aspx", async (HttpRequest r) => Results.Content("<html><body><h1>Visitor portal</h1>" +
+    string.Concat((await r.ReadFormAsync()).Select(f => "<p id=\"" + WebUtility.HtmlEncode(f.Key) + "\">" + WebUtility.HtmlEncode(f.Value.ToString()) + "</p>")) +
+    "</body></html>", "text/html"));
+
 app.Run();
 
 // Decrypts a bank request and checks its checkSum (MD5 of the text before "|checkSum=", lowercase hex).
@@ -103,6 +108,7 @@ static string Md5(string s) => Convert.ToHexStringLower(MD5.HashData(Encoding.UT
 
 static IResult AutoPost(string url, string encdata) => Results.Content(
     "<html><body onload=\"document.forms[0].submit()\"><form method=\"post\" action=\"" + WebUtility.HtmlEncode(url) + "\">" +
-    "<input type=\"hidden\" name=\"encdata\" value=\"" + WebUtility.HtmlEncode(encdata) + "\" /></form></body></html>", "text/html");
+    "<input type=\"hidden\" name=\"encdata\" value=\"" + WebUtility.HtmlEncode(encdata) + "\" />" +
+    "<noscript><input type=\"submit\" id=\"btn_continue\" name=\"btn_continue\" value=\"Continue\" /></noscript></form></body></html>", "text/html");
 
 record Sms(string number, string text, DateTime time);
