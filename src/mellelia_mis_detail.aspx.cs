@@ -151,7 +151,7 @@ namespace visitor_emanegment
 
             if (status.Trim() == "N")
             {
-                string filePath = Server.MapPath(@"~\writereaddata\" + lbl_reg_no.Text.Trim() + ".jpg");
+                string filePath = Server.MapPath("~/writereaddata/" + lbl_reg_no.Text.Trim() + ".jpg");
                 string tmpPath = "~/writereaddata/" + lbl_reg_no.Text.Trim() + ".jpg";
                 string errorImgPath = "~/images/blank_photo.jpg";
                 if (System.IO.File.Exists(filePath))
@@ -164,7 +164,7 @@ namespace visitor_emanegment
                     img_photo.ImageUrl = errorImgPath;
                 }
 
-                if (System.IO.File.Exists(Server.MapPath(@"~\writereaddata\" + lbl_reg_no.Text.Trim() + ".pdf")))
+                if (System.IO.File.Exists(Server.MapPath("~/writereaddata/" + lbl_reg_no.Text.Trim() + ".pdf")))
                 {
                     lnk_doc.NavigateUrl = "~/writereaddata/" + lbl_reg_no.Text.Trim() + ".pdf";
                     lnk_doc.Visible = true;
