@@ -76,7 +76,7 @@ start() {
     local gw="http://127.0.0.1:$GATEWAY_PORT" site="http://127.0.0.1:$SITE_PORT"
     cat > "$SITE_ROOT/local.config" <<CONFIG
 <appSettings>
-  <add key="E-management_temp" value="Data Source=127.0.0.1,$SQL_PORT;Initial Catalog=visitor;User ID=visitor;Password=visitor"/>
+  <add key="E-management_temp" value="Data Source=127.0.0.1,$SQL_PORT;Initial Catalog=visitor;User ID=visitor;Password=visitor;Enlist=false"/>
   <add key="sms_gateway_url" value="$gw/failsafe/HttpLink"/>
   <add key="sbi_prelogin_url" value="$gw/merchant/merchantprelogin.htm"/>
   <add key="sbi_prelogin_admin_url" value="$gw/merchant/merchantprelogin.htm"/>
