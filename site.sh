@@ -106,10 +106,16 @@ http {
     proxy_temp_path $STATE/tmp/proxy;
     uwsgi_temp_path $STATE/tmp/uwsgi;
     scgi_temp_path $STATE/tmp/scgi;
+    include /etc/nginx/mime.types;
     server {
         listen 127.0.0.1:$SITE_PORT;
         root $SITE_ROOT;
-        location / {
+        index lansavia.aspx;
+        # Static files are served here and a missing one is a plain 404, as IIS does, so that a browser's
+        # request for a missing file never reaches the site's error handling; code and settings are not served.
+        location ~ (^/(bin|obj|key)/|\.(config|cs|asax|master|ascx|key|pdb|dll|csproj)\$) { return 404; }
+        location / { try_files \$uri \$uri/ =404; }
+        location ~ \.(aspx|ashx|asmx|svc|axd)(/|\$) {
             include /etc/nginx/fastcgi_params;
             fastcgi_index lansavia.aspx;
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;

@@ -147,6 +147,9 @@ namespace visitor_tests
             Doc = new HtmlParser().ParseDocument(Html);
         }
 
+        /// <summary>A request the browser makes on its own for the page (an image, the favicon), with the same cookies.</summary>
+        public async Task<HttpStatusCode> Fetch(string path) => (await http.GetAsync(new Uri(new Uri(baseUrl), path))).StatusCode;
+
         /// <summary>The element whose id is id or ends with "_" + id.</summary>
         public IElement Find(string id) =>
             Doc.All.FirstOrDefault(e => e.Id == id) ?? Doc.All.FirstOrDefault(e => e.Id != null && e.Id.EndsWith("_" + id));

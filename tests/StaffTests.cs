@@ -26,7 +26,10 @@ namespace visitor_tests
             await b.SignIn("st_login", "Wrong#pass1");
             Assert.Contains("Invalid user name or password", b.Text);
             Assert.Null(b.Cookie(".RBVISIT"));
-            await b.SignIn("st_login", "Good#pass1");
+            await b.Get("Login_verify.aspx");
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, await b.Fetch("favicon.ico"));   // as a browser asks, keeping the session
+            b.Set("txt_user", "st_login").Type("txt_pwd", "Good#pass1");
+            await b.Click("btn_login");
             Assert.Equal("Search.aspx", b.Redirects[0]);
             Assert.NotNull(b.Cookie(".RBVISIT"));
         }
