@@ -24,7 +24,7 @@
         </tr>
         <tr>
             <td>Amount</td>
-            <td><asp:Image ID="Image1" runat="server" AlternateText="Rs." /> <asp:Label ID="lbl_amount" runat="server"></asp:Label></td>
+            <td><asp:Image ID="Image1" runat="server" ImageUrl="~/images/rupee.png" AlternateText="Rs." /> <asp:Label ID="lbl_amount" runat="server"></asp:Label></td>
         </tr>
     </table>
     <p><asp:Label ID="lbl_msg" runat="server" ForeColor="Red"></asp:Label></p>

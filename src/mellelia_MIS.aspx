@@ -18,7 +18,7 @@
             <td>Date of visit (dd/mm/yyyy)</td>
             <td>
                 <asp:TextBox ID="txt_visit_date" runat="server" MaxLength="10" Width="100px"></asp:TextBox>
-                <asp:Image ID="cal_visit_date" runat="server" AlternateText="Calendar" />
+                <asp:Image ID="cal_visit_date" runat="server" ImageUrl="~/images/calendar.png" AlternateText="Calendar" />
                 <cc1:CalendarExtender ID="cal_ext_visit_date" runat="server" TargetControlID="txt_visit_date" PopupButtonID="cal_visit_date" Format="dd/MM/yyyy" />
                 <asp:RequiredFieldValidator ID="Req_txt_visit_date" runat="server" ControlToValidate="txt_visit_date" Display="Dynamic" ErrorMessage="Enter the date of visit" Text="*"></asp:RequiredFieldValidator>
                 <asp:RegularExpressionValidator ID="REV_txt_visit_date" runat="server" ControlToValidate="txt_visit_date" Display="Dynamic" ErrorMessage="Enter the date of visit as dd/mm/yyyy" Text="*" ValidationExpression="^(0[1-9]|[12][0-9]|3[01])/(0[1-9]|1[0-2])/(19|20)[0-9]{2}$"></asp:RegularExpressionValidator>

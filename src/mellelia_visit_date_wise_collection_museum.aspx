@@ -24,7 +24,7 @@
             <td>Date of visit from (dd/mm/yyyy)</td>
             <td>
                 <asp:TextBox ID="txt_doa_frm" runat="server" MaxLength="10" Width="100px"></asp:TextBox>
-                <asp:Image ID="cal_Image1" runat="server" AlternateText="Calendar" />
+                <asp:Image ID="cal_Image1" runat="server" ImageUrl="~/images/calendar.png" AlternateText="Calendar" />
                 <cc1:CalendarExtender ID="calendarButtonExtender" runat="server" TargetControlID="txt_doa_frm" PopupButtonID="cal_Image1" Format="dd/MM/yyyy" />
                 <asp:RequiredFieldValidator ID="Req_txt_doa_frm" runat="server" ControlToValidate="txt_doa_frm" Display="Dynamic" ErrorMessage="Enter the from date" Text="*"></asp:RequiredFieldValidator>
                 <cc1:ValidatorCalloutExtender ID="ValidatorCalloutExtender1" runat="server" TargetControlID="Req_txt_doa_frm" />
@@ -36,7 +36,7 @@
             <td>Date of visit to (dd/mm/yyyy)</td>
             <td>
                 <asp:TextBox ID="txt_doa_to" runat="server" MaxLength="10" Width="100px"></asp:TextBox>
-                <asp:Image ID="cal_Image4" runat="server" AlternateText="Calendar" />
+                <asp:Image ID="cal_Image4" runat="server" ImageUrl="~/images/calendar.png" AlternateText="Calendar" />
                 <cc1:CalendarExtender ID="CalendarExtender3" runat="server" TargetControlID="txt_doa_to" PopupButtonID="cal_Image4" Format="dd/MM/yyyy" />
                 <asp:RequiredFieldValidator ID="Req_txt_doa_to" runat="server" ControlToValidate="txt_doa_to" Display="Dynamic" ErrorMessage="Enter the to date" Text="*"></asp:RequiredFieldValidator>
                 <cc1:ValidatorCalloutExtender ID="ValidatorCalloutExtender2" runat="server" TargetControlID="Req_txt_doa_to" />

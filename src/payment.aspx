@@ -27,7 +27,7 @@
                 </tr>
                 <tr>
                     <td>Amount to pay</td>
-                    <td><asp:Image ID="Image1" runat="server" AlternateText="Rs." /> <asp:Label ID="lbl_cost" runat="server"></asp:Label></td>
+                    <td><asp:Image ID="Image1" runat="server" ImageUrl="~/images/rupee.png" AlternateText="Rs." /> <asp:Label ID="lbl_cost" runat="server"></asp:Label></td>
                 </tr>
                 <tr>
                     <td></td>

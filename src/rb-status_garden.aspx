@@ -20,7 +20,7 @@
                     <td>Date of birth (dd/mm/yyyy)</td>
                     <td>
                         <asp:TextBox ID="txt_dob" runat="server" MaxLength="10" Width="100px"></asp:TextBox>
-                        <asp:Image ID="cal_Image1" runat="server" AlternateText="Calendar" />
+                        <asp:Image ID="cal_Image1" runat="server" ImageUrl="~/images/calendar.png" AlternateText="Calendar" />
                         <cc1:CalendarExtender ID="calendarButtonExtender" runat="server" TargetControlID="txt_dob" PopupButtonID="cal_Image1" Format="dd/MM/yyyy" />
                         <asp:RequiredFieldValidator ID="Req_txt_dob" runat="server" ControlToValidate="txt_dob" Display="Dynamic" ErrorMessage="Enter the date of birth"></asp:RequiredFieldValidator>
                         <cc1:ValidatorCalloutExtender ID="ValidatorCalloutExtender2" runat="server" TargetControlID="Req_txt_dob" />

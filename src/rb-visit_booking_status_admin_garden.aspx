@@ -26,7 +26,7 @@
             <td>Date of visit (dd/mm/yyyy)</td>
             <td>
                 <asp:TextBox ID="txt_visit_date" runat="server" MaxLength="10" Width="100px" AutoPostBack="true" OnTextChanged="txt_visit_date_TextChanged"></asp:TextBox>
-                <asp:Image ID="cal_Image1" runat="server" AlternateText="Calendar" />
+                <asp:Image ID="cal_Image1" runat="server" ImageUrl="~/images/calendar.png" AlternateText="Calendar" />
                 <cc1:CalendarExtender ID="calendarButtonExtender" runat="server" TargetControlID="txt_visit_date" PopupButtonID="cal_Image1" Format="dd/MM/yyyy" />
                 <asp:RequiredFieldValidator ID="Req_txt_visit_date" runat="server" ControlToValidate="txt_visit_date" Display="Dynamic" ErrorMessage="Enter the date of visit"></asp:RequiredFieldValidator>
                 <asp:RegularExpressionValidator ID="reg_txt_visit_date" runat="server" ControlToValidate="txt_visit_date" Display="Dynamic" ErrorMessage="Enter the date of visit as dd/mm/yyyy" ValidationExpression="^(0[1-9]|[12][0-9]|3[01])/(0[1-9]|1[0-2])/(19|20)[0-9]{2}$"></asp:RegularExpressionValidator>

@@ -8,7 +8,7 @@
             <td>Date of slots (dd/mm/yyyy)</td>
             <td>
                 <asp:TextBox ID="txtCalender" runat="server" MaxLength="10" Width="100px"></asp:TextBox>
-                <asp:Image ID="cal_Image1" runat="server" AlternateText="Calendar" />
+                <asp:Image ID="cal_Image1" runat="server" ImageUrl="~/images/calendar.png" AlternateText="Calendar" />
                 <ccp:CalendarExtenderPlus ID="ajaxCalPlus" runat="server" TargetControlID="txtCalender" PopupButtonID="cal_Image1" Format="dd/MM/yyyy" />
                 <asp:RequiredFieldValidator ID="Req_txt_dob" runat="server" ControlToValidate="txtCalender" Display="Dynamic" ErrorMessage="Enter the date"></asp:RequiredFieldValidator>
                 <asp:RegularExpressionValidator ID="reg_txt_dob" runat="server" ControlToValidate="txtCalender" Display="Dynamic" ErrorMessage="Enter the date as dd/mm/yyyy" ValidationExpression="^(0[1-9]|[12][0-9]|3[01])/(0[1-9]|1[0-2])/(19|20)[0-9]{2}$"></asp:RegularExpressionValidator>
