@@ -91,7 +91,7 @@
             </asp:RadioButtonList>
         </td>
     </tr>
-    <asp:Repeater ID="rpt_names" runat="server">
+    <asp:Repeater ID="rpt_names" runat="server" ClientIDMode="Predictable">
         <ItemTemplate>
             <tr>
                 <td>Accompanying person <%# Container.ItemIndex + 1 %></td>

@@ -46,7 +46,7 @@ namespace visitor_tests
             await b.PostBack("ddl_state");
             b.Set("txt_name", name).Set("txt_dob", dob).Set("txt_address1", "1 Hill Road").Set("ddl_district", "008")
              .Set("txt_email", "v@example.org").Set("txt_mob_no", mobile);
-            for (int i = 0; i < persons; i++) b.Set($"rpt_names_ctl{i:D2}_txt_pname_{i}", name + " guest " + i);
+            for (int i = 0; i < persons; i++) b.Set("txt_pname_" + i, name + " guest " + i);
             await b.Click("btn_submit");
             return site.Db($"select registration_no from {table} where name = '{name}'").SingleOrDefault()?[0];
         }

@@ -122,6 +122,8 @@ namespace visitor_tests
         {
             baseUrl = site.BaseUrl;
             http = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(120) };
+            // As a current browser: the site then renders its client scripts and validators as users get them.
+            http.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (X11; Linux aarch64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0.0.0 Safari/537.36");
         }
 
         public string Text => Doc.Body?.TextContent ?? "";
