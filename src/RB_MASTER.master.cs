@@ -40,7 +40,7 @@ namespace visitor_emanegment
         /// </summary>
         protected void lnk_poi_Click(object sender, EventArgs e)
         {
-            Response.Redirect("http://www.head-office.example", false);
+            Response.Redirect(System.Configuration.ConfigurationManager.AppSettings["head_office_url"], false);
         }
     }
 }

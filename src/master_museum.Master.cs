@@ -32,7 +32,7 @@ namespace visitor_emanegment
         protected void lnk_poi_Click(object sender, EventArgs e)
         {
 
-            Response.Redirect("http://www.heritage-office.example", false);
+            Response.Redirect(System.Configuration.ConfigurationManager.AppSettings["heritage_office_url"], false);
         }
 
        
