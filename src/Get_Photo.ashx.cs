@@ -15,10 +15,10 @@ namespace visitor_emanegment
             Serve(context, "", ".jpg", "image/jpeg");
         }
 
-        internal static void Serve(HttpContext context, string prefix, string extension, string contentType)
+        internal static void Serve(HttpContext context, string prefix, string extension, string contentType, char separator = '_')
         {
             object reg_no = context.Session["Sn_RegNo"];
-            string path = reg_no == null ? null : context.Server.MapPath("~/writereaddata/" + prefix + reg_no.ToString().Trim().Replace('/', '_') + extension);
+            string path = reg_no == null ? null : context.Server.MapPath("~/writereaddata/" + prefix + reg_no.ToString().Trim().Replace('/', separator) + extension);
             if (path == null || !File.Exists(path))
             {
                 context.Response.StatusCode = 404;
@@ -48,12 +48,15 @@ namespace visitor_emanegment
         }
     }
 
-    /// <summary>Serves ~/writereaddata/perm_ltr_&lt;registration no&gt;.pdf for Session["Sn_RegNo"].</summary>
+    /// <summary>
+    /// Serves ~/writereaddata/perm_ltr_&lt;registration no as written&gt;.pdf for Session["Sn_RegNo"], the file
+    /// that Search.aspx links.
+    /// </summary>
     public class get_pdf_perm_ltr : IHttpHandler, IRequiresSessionState
     {
         public void ProcessRequest(HttpContext context)
         {
-            Get_Photo.Serve(context, "perm_ltr_", ".pdf", "application/pdf");
+            Get_Photo.Serve(context, "perm_ltr_", ".pdf", "application/pdf", '/');
         }
 
         public bool IsReusable

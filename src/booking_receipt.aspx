@@ -28,5 +28,5 @@
         </tr>
     </table>
     <p><asp:Label ID="lbl_msg" runat="server" ForeColor="Red"></asp:Label></p>
-    <p><a id="lnk_finish" href="RB_Confirmation.aspx">Finish</a></p>
+    <p><a id="lnk_finish" href="<%= Session["sn_reg_no"] != null && Session["sn_reg_no"].ToString().Trim().Length == 17 && !Session["sn_reg_no"].ToString().Contains("GRD") ? "RB-Confirmation-museum.aspx" : "RB_Confirmation.aspx" %>">Finish</a></p>
 </asp:Content>

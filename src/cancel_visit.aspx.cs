@@ -124,6 +124,8 @@ namespace visitor_emanegment
         protected void btn_continue_Click(object sender, EventArgs e)
         {
             int tot = 0;
+            hid_reg_no.Value = "";
+            hid_email.Value = "";
             
             for (int i = 0; i < GridView1.Rows.Count; i++)
             {
@@ -135,8 +137,6 @@ namespace visitor_emanegment
                 // hidden fields for the confirm popup.
                 if (chk_tentative.Checked)
                 {
-                    // These hidden fields are never cleared here, so numbers from an earlier
-                    // Continue in the same page stay and are added again.
                     if (hid_reg_no.Value.Trim() == "")
                     {
                         hid_reg_no.Value = lbl_reg_no.Text.Trim();

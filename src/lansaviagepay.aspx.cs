@@ -70,6 +70,7 @@ namespace visitor_emanegment
                     if (res_payment == false)
                     {
                         result = "Payment received but some error occurred while updating data";
+                        div_status.InnerHtml = result;
                     }
                     else
                     {
@@ -219,6 +220,7 @@ namespace visitor_emanegment
                         spn_note.Visible = false;
                     }
                 }
+                Session["GPay_Result"] = result;
             }
             catch (Exception ex)
             {

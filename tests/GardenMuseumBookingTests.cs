@@ -93,7 +93,10 @@ namespace visitor_tests
             Assert.Equal(new[] { "1", "3" }, site.Db($"select approval::int, visitor_no from visitor_request_museum where registration_no = '{reg}'")[0]);
             Assert.Equal(new[] { "S", "1", "2", "50" }, site.Db($"select pay_status, adult, children, amount_received from payment_details_museum where regno = '{reg}'")[0]);
 
-            await b.Get("RB-Confirmation-museum.aspx");
+            await b.Get(b.Find("lnk_receipt").GetAttribute("href"));
+            Assert.Equal(reg, b.Find("lbl_reg_no").TextContent);
+            await b.Get(b.Find("lnk_finish").GetAttribute("href"));
+            Assert.EndsWith("RB-Confirmation-museum.aspx", b.Url.AbsolutePath);
             Assert.Equal(reg, b.Find("spn_reg_no").TextContent);
             await b.Get("RB-Confirmation-museum.aspx");
             Assert.Equal("RB-Error.aspx", b.Redirects[0]);
@@ -139,6 +142,19 @@ namespace visitor_tests
             b = await Book("lansavia_museum.aspx", Slot("slot_info_museum", 20, "11:30"), "0", "0");
             Assert.Null(await Details(b, "visitor_request_museum", "Gm Young Leader", "9876500063", 0, DateTime.Today.AddYears(-14).ToString("dd/MM/yyyy")));
             Assert.Contains("Age Limit of Leader is older than 15 years", b.Text);
+        }
+
+        [Theory]
+        [InlineData("lansavia_garden.aspx", "_garden", "payementepay.aspx")]
+        [InlineData("lansavia_museum.aspx", "_museum", "payment.aspx")]
+        public async Task Cancel_on_the_payment_page_cancels_the_garden_or_museum_payment(string home, string s, string page)
+        {
+            var b = await Book(home, Slot("slot_info" + s, 23, "12:30"), "0", "0");
+            string reg = await Details(b, "visitor_request" + s, "Gm Cancel Visitor" + s.Replace('_', ' '), "9876500066", 0);
+            Assert.Equal(page, b.Redirects[0]);
+            await b.Click("btn_cancel");
+            Assert.Equal("lansavia.aspx", b.Redirects[0]);
+            Assert.Equal("C", site.Db($"select pay_status from payment_details{s} where regno = '{reg}'")[0][0]);
         }
 
         [Fact]

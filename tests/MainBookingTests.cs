@@ -120,6 +120,9 @@ namespace visitor_tests
             await Pay(b);
             Assert.Equal("lansaviagepay.aspx", b.Url.AbsolutePath.TrimStart('/'));
             Assert.Contains("Registered with Registration No:- " + reg, b.Text);
+            string shown = b.Find("div_status").InnerHtml;
+            await b.Get(b.Find("lnk_result").GetAttribute("href"));
+            Assert.Equal(shown, b.Find("div_status").InnerHtml);
             Assert.Equal(new[] { "S", "t" }, site.Db("select pay_status, approval from payment_details join visitor_request on regno = registration_no where regno = '" + reg + "'")[0]);
             Assert.Contains("Registered with Registration No:" + reg, site.Sms());
         }

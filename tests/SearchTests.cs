@@ -129,18 +129,21 @@ namespace visitor_tests
             site.Db($"insert into visitor_identity (reg_no, status_code) values ('{reg}', '3')");
             File.WriteAllText(Path.Combine(dir, file + ".jpg"), "photo of " + reg);
             File.WriteAllText(Path.Combine(dir, file + ".pdf"), "document of " + reg);
-            File.WriteAllText(Path.Combine(dir, "perm_ltr_" + file + ".pdf"), "letter of " + reg);
+            Directory.CreateDirectory(Path.Combine(dir, "perm_ltr_RB"));
+            File.WriteAllText(Path.Combine(dir, "perm_ltr_" + reg + ".pdf"), "letter of " + reg);
             await Search(b, "Search.aspx", reg, "");
             await Follow(b, "lnk_name");
             string photo = b.Find("img_photo").GetAttribute("src"), doc = b.Find("img_tmp").GetAttribute("src"), ltr = b.Find("imp_temp_perm_ltr").GetAttribute("src");
             Assert.StartsWith("Get_Photo.ashx?param=", photo);
             Assert.NotNull(b.Find("lnk_doc"));
-            Assert.NotNull(b.Find("lnk_perm_ltr"));
+            string link = b.Find("lnk_perm_ltr").GetAttribute("href");
             await b.Get(photo);
             Assert.Equal("photo of " + reg, b.Html);
             await b.Get(doc);
             Assert.Equal("document of " + reg, b.Html);
             await b.Get(ltr);
+            Assert.Equal("letter of " + reg, b.Html);
+            await b.Get(link);
             Assert.Equal("letter of " + reg, b.Html);
         }
 
@@ -156,6 +159,14 @@ namespace visitor_tests
             await Follow(b, "lnk_name");
             Assert.Equal(name, b.Find("txt_name").GetAttribute("value"));
             Assert.Equal("001", b.Find("ddl_district").QuerySelector("option[selected]").GetAttribute("value"));
+
+            // The popup's validators run on the server: bad details are refused without the browser's checks.
+            b.Set("txt_name", "").Set("txt_email", "not-an-email").Set("txt_mob_nos", "12");
+            await b.Click("btnUpdate");
+            Assert.DoesNotContain("Updated Successfully", b.Html);
+            Assert.Equal(new[] { name, "se@example.org", "9876543210" },
+                site.Db($"select name, email, mob_no from visitor_request{(museum ? "_museum" : "")} where registration_no = '{reg}'")[0]);
+            await Follow(b, "lnk_name");
 
             b.Set("txt_name", newName).Set("txt_dob", "15/08/1980").Set("txt_address1", "12 New Road").Set("ddl_state", "03");
             await b.PostBack("ddl_state");

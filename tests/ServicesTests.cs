@@ -152,6 +152,7 @@ namespace visitor_tests
         [Fact]
         public async Task The_epay_test_request_reaches_the_bank_and_lansaviadv_takes_a_reply()
         {
+            site.BankPays("rb/mustest4");   // a paid answer for a reference that is no booking
             var b = new Browser(site);
             await b.Get("tst.aspx");
             await b.Click("Button1");
@@ -160,6 +161,8 @@ namespace visitor_tests
             Assert.Equal(HttpStatusCode.OK, b.Status);
             Assert.EndsWith("/lansaviagepay.aspx", b.Doc.Forms[0].Action);
             Assert.NotNull(b.Doc.QuerySelector("input[name=encdata]"));
+            await b.Click("btn_continue");
+            Assert.Equal("Payment received but some error occurred while updating data", b.Find("div_status").TextContent);
 
             string root = Environment.GetEnvironmentVariable("VISITOR_ROOT") ?? Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
             using var aes = Aes.Create();

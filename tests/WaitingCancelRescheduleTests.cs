@@ -125,6 +125,15 @@ namespace visitor_tests
             var mail = site.Mails().Single(m => m.Contains(approved.mail));
             Assert.Contains(pending.mail, mail);
             Assert.Contains("Bad weather", mail);
+
+            // A second cancellation on the same page sends only its own numbers.
+            Tick(b, kept.reg);
+            await b.Click("btn_continue");
+            b.Set("ddl_reason", "BW");
+            await b.Click("btn_regret");
+            Assert.Contains("alert('Mail Sent')", b.Html);
+            Assert.StartsWith("f|" + slot + "|BW", Row("", kept.reg));
+            Assert.Single(site.Mails(), m => m.Contains(approved.mail));
         }
 
         [Theory]

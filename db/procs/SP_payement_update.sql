@@ -2,6 +2,8 @@
 -- pending. A payment already successful is left as it is. A successful payment approves its request,
 -- or puts it on the day's waiting list when the day's approved visitors would pass 875 (or it was
 -- already waiting), for the clear-waiting page to approve later. Fails for an unknown number.
+-- A garden number (17 characters with GRD) or a museum number (17 characters) is recorded in its own
+-- table, through SP_payement_update_garden or SP_payement_update_museum.
 -- Row counts stay on: older callers take ExecuteNonQuery() = 0 as failure.
 -- @Currency, @Paymode, @Other_Details and @bank_remark come from the ePay return page; not stored.
 CREATE PROCEDURE dbo.SP_payement_update
@@ -17,6 +19,14 @@ AS
 BEGIN
     DECLARE @st char(1) = CASE WHEN @Status IN ('S', 'F', 'C') THEN @Status ELSE 'P' END;
     DECLARE @day datetime, @visitors int, @waiting bit, @booked int;
+    IF len(@RB_REF_NO) = 17
+    BEGIN
+        IF charindex('GRD', @RB_REF_NO) > 0
+            EXEC dbo.SP_payement_update_garden @BankRefNo = @BankRefNo, @amount = @amount, @RB_REF_NO = @RB_REF_NO, @Status = @Status;
+        ELSE
+            EXEC dbo.SP_payement_update_museum @BankRefNo = @BankRefNo, @amount = @amount, @RB_REF_NO = @RB_REF_NO, @Status = @Status;
+        RETURN;
+    END
     IF NOT EXISTS (SELECT 1 FROM dbo.payment_details WHERE RegNo = @RB_REF_NO)
     BEGIN
         RAISERROR('Unknown registration number %s', 16, 1, @RB_REF_NO);

@@ -28,8 +28,9 @@ namespace AjaxControlToolkit
     }
 
     /// <summary>
-    /// Modal pop-up. The popup panel is hidden at the start of every request (before Page_Load)
-    /// and shown only for a response in which Show() is called.
+    /// Modal pop-up. The popup panel stays on the server for the whole request, so the page loads and
+    /// validates what was posted in it; it is hidden when the response is rendered unless Show() was
+    /// called in that request.
     /// </summary>
     public class ModalPopupExtender : ExtenderControlBase
     {
@@ -37,20 +38,24 @@ namespace AjaxControlToolkit
         public string BackgroundCssClass { get; set; }
         public string OkControlID { get; set; }
         public string CancelControlID { get; set; }
+        private bool shown;
 
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            Page.PreLoad += delegate { Hide(); };
+            Page.PreLoad += delegate { Popup().Visible = true; };
+            Page.PreRender += delegate { if (!shown) Popup().Visible = false; };
         }
 
         public void Show()
         {
+            shown = true;
             Popup().Visible = true;
         }
 
         public void Hide()
         {
+            shown = false;
             Popup().Visible = false;
         }
 
