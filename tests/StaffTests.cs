@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -32,6 +33,27 @@ namespace visitor_tests
             await b.Click("btn_login");
             Assert.Equal("Search.aspx", b.Redirects[0]);
             Assert.NotNull(b.Cookie(".RBVISIT"));
+        }
+
+        [Fact]
+        public async Task Admin_reaches_every_staff_page_from_the_menu_and_signs_out()
+        {
+            site.AddUser("st_menu", "admin", "Menu#pass1");
+            var b = new Browser(site);
+            await b.SignIn("st_menu", "Menu#pass1");
+            Assert.Equal("norsatix-visit_booking_status.aspx", b.Redirects[0]);
+            var links = b.Doc.QuerySelectorAll("#staff_menu a").Select(a => a.GetAttribute("href")).ToList();
+            Assert.Equal(50, links.Count);   // every staff page a user opens, Sign out last
+            foreach (string link in links.Take(links.Count - 1))
+            {
+                await b.Get(link);
+                Assert.True(b.Status == System.Net.HttpStatusCode.OK, link + ": " + b.Status);
+                Assert.Equal(link == "guide_availability.aspx" ? new[] { "Error.aspx" } : new string[0], b.Redirects);   // guides only
+            }
+            await b.Get(links.Last());
+            Assert.Contains("You have signed out.", b.Text);
+            await b.Get("Search.aspx");
+            Assert.Equal("Error.aspx", b.Redirects[0]);
         }
 
         [Fact]
