@@ -26,4 +26,5 @@
         </tr>
     </table>
     <asp:Label ID="lbl_msg" runat="server"></asp:Label>
+    <p>A guide without an account: <a href="guide_registration.aspx">Guide registration</a></p>
 </asp:Content>

@@ -33,18 +33,38 @@ namespace visitor_tests
         }
 
         [Fact]
-        public async Task A_guide_marks_a_date_and_the_report_lists_the_guide()
+        public async Task A_guide_registers_marks_a_date_and_the_report_lists_the_guide()
         {
-            site.AddUser("sv_guide", "guide", "Guide#pass1");
             site.AddUser("sv_noinfo", "guide", "Guide#pass1");
             site.AddUser("sv_admin", "admin", "Admin#pass1");
-            site.Db("insert into guide_info (reg_no, userid, name, address1, district, state, mob_no, grade) select 'GD/SV/1', userid, 'Sv Guide', " +
-                "'1 Guide Lane', '002', '01', '9000001401', 'A' from aspnet_users where username = 'sv_guide'");
             site.Db("insert into slot_info (slot_date_time, activeidle) values ('2031-01-01 10:00', true)");
             var g = new Browser(site);
+            await g.Get("Login_verify.aspx");
+            string page = g.Doc.QuerySelector("a[href='guide_registration.aspx']").GetAttribute("href");
+            async Task Register(string user, string pwd, string name)
+            {
+                await g.Get(page);
+                g.Set("ddl_state", "01");
+                await g.PostBack("ddl_state");
+                g.Set("txt_user", user).Type("txt_pwd", pwd).Type("txt_re_pwd", pwd).Set("txt_name", name).Set("txt_address1", "1 Guide Lane")
+                 .Set("ddl_district", "002").Set("txt_mob_no", "9000001401").Set("txt_email", "guide@example.org");
+                await g.Click("btn_submit");
+            }
+            await Register("sv_noinfo", "Guide#pass1", "Sv Guide");
+            Assert.Contains("User name sv_noinfo is already taken", g.Text);
+            await Register("sv_guide", "weakpass", "Sv Guide");
+            Assert.Contains("Password Complexity does not match", g.Text);
+            await Register("sv_guide", "Guide#pass1", "");
+            Assert.Contains("Enter your name", g.Text);
+            Assert.Empty(site.Db("select 1 from aspnet_users where username = 'sv_guide'"));
+            await Register("sv_guide", "Guide#pass1", "Sv Guide");
+            Assert.Equal("guide_confirmation.aspx", g.Redirects[0]);
+            string reg = g.Find("spn_reg_no").TextContent;
+            Assert.Matches("^GD/[0-9]{7}$", reg);
+
             await g.SignIn("sv_guide", "Guide#pass1");
             Assert.Equal("guide_availability.aspx", g.Redirects[0]);
-            Assert.Equal("GD/SV/1", g.Find("lbl_reg_no").TextContent);
+            Assert.Equal(reg, g.Find("lbl_reg_no").TextContent);
             await g.Click("btn_update");
             Assert.Contains("alert('Please select some rows some to update')", g.Html);
             var row = g.Doc.QuerySelectorAll("tr").First(r => r.TextContent.Contains("01/01/2031"));
@@ -52,7 +72,7 @@ namespace visitor_tests
             await g.Click("btn_update");
             Assert.Contains("alert('Updated successfully !!!')", g.Html);
             Assert.DoesNotContain("01/01/2031", g.Text);
-            Assert.Equal("2031-01-01 00:00:00", site.Db("select visit_date from guide_availablity where guide_reg_no = 'GD/SV/1'").Single()[0]);
+            Assert.Equal("2031-01-01 00:00:00", site.Db($"select visit_date from guide_availablity where guide_reg_no = '{reg}'").Single()[0]);
 
             var a = new Browser(site);
             await a.SignIn("sv_admin", "Admin#pass1");
@@ -61,7 +81,7 @@ namespace visitor_tests
             await a.Click("btn_submit");
             Assert.Contains("Guide Availability Report for 01/01/2031", a.Text);
             var cells = a.Find("grd_mellelia").QuerySelectorAll("tr").Select(r => string.Join("|", r.QuerySelectorAll("td").Select(c => c.TextContent.Trim())));
-            Assert.Contains(cells, c => c.StartsWith("1|Sv Guide|1 Guide Lane") && c.EndsWith("|9000001401|||A"));
+            Assert.Contains(cells, c => c.StartsWith("1|Sv Guide|1 Guide Lane") && c.EndsWith("|9000001401||guide@example.org|N.A."));
             a.Set("txt_visit_date", "02/01/2031");
             await a.Click("btn_submit");
             Assert.Contains("Record not found", a.Text);
