@@ -39,24 +39,16 @@ namespace visitor_emanegment
             {
                 Ou1.bindddl("select state_code,state_name from state_info order by state_name", ddl_state, "state_code", "state_name");
                 ddl_state.Items.Insert(0, new ListItem("--Select--", "XX"));
-                bind_district();
+                visitor_details_form.bind_district(Ou1, ddl_state, ddl_district);
                 txt_pwd.Attributes.Add("onchange", "javascript:PwdEncrypt(this.id,true,'" + txt_user.ClientID + "','" + hid_pwd.ClientID + "');");
                 txt_re_pwd.Attributes.Add("onchange", "javascript:PwdComplexity(this.id,'" + hid_pwd_complexity.ClientID + "');");
                 btn_submit.Attributes.Add("onclick", "javascript:PwdEncrypt('" + txt_re_pwd.ClientID + "',true,'" + txt_user.ClientID + "','" + hid_validate.ClientID + "');");
             }
         }
 
-        private void bind_district()
-        {
-            SqlCommand cmd = new SqlCommand("select district_code,district_name from district_info where state_code=@state_code order by district_name");
-            cmd.Parameters.AddWithValue("@state_code", ddl_state.SelectedValue.Trim());
-            Ou1.bindddlP(cmd, ddl_district, "district_code", "district_name");
-            ddl_district.Items.Insert(0, new ListItem("--Select--", "XXX"));
-        }
-
         protected void ddl_state_SelectedIndexChanged(object sender, EventArgs e)
         {
-            bind_district();
+            visitor_details_form.bind_district(Ou1, ddl_state, ddl_district);
         }
 
         protected void btn_submit_Click(object sender, EventArgs e)

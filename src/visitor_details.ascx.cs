@@ -40,6 +40,12 @@ namespace visitor_emanegment
 
         private void bind_district()
         {
+            bind_district(Ou1, ddl_state, ddl_district);
+        }
+
+        /// <summary>The districts of the state chosen in ddl_state (also guide_registration.aspx).</summary>
+        internal static void bind_district(code_src.utility Ou1, DropDownList ddl_state, DropDownList ddl_district)
+        {
             SqlCommand cmd = new SqlCommand("select district_code,district_name from district_info where state_code=@state_code order by district_name");
             cmd.Parameters.AddWithValue("@state_code", ddl_state.SelectedValue.Trim());
             Ou1.bindddlP(cmd, ddl_district, "district_code", "district_name");
