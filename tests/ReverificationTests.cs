@@ -167,6 +167,13 @@ namespace visitor_tests
             Assert.Contains(reg, b.Find("gv1").TextContent);
             Assert.Equal("S,100,XB000001", Pay(reg));
             Assert.Equal("t", site.Db("select approval from visitor_request where registration_no = '" + reg + "'")[0][0]);
+            site.Db("insert into payment_details_museum (regno, adult, pay_mode, pay_status) values ('RB/MUS/0000077777', 1, 'E', 'P')");
+            await b.Get("payment_verification_xml.aspx");
+            await b.Click("lnk_fileAtt");
+            await Upload(b, "btn_Attach", "bank2.xml", "text/xml", Xml("RB/MUS/0000077777", "XB000009", 50, "S"));
+            await b.Click("btnSubmit");
+            Assert.Contains("Success", b.Find("gv1").TextContent);
+            Assert.Equal("S", site.Db("select pay_status from payment_details_museum where regno = 'RB/MUS/0000077777'")[0][0]);
         }
 
         [Fact]

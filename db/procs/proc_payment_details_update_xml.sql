@@ -1,4 +1,5 @@
--- Applies a bank's payment file to online payments of the main visit and lists what it held:
+-- Applies a bank's payment file to online payments (main visit, garden or museum, by the number's form)
+-- and lists what it held:
 --   <payments><payment><RegNo>RB/0000001</RegNo><BankRefNo>..</BankRefNo><Amount>50</Amount>
 --   <Status>S</Status></payment>...</payments>
 -- Each row goes through SP_payement_update (so a paid request is approved or wait-listed); a row it
@@ -31,7 +32,9 @@ BEGIN
     END
     SELECT r.RegNo, r.BankRefNo, r.Amount, r.Status, isnull(ps.payment_status_name, 'Not found') AS payment_status
     FROM @rows r
-    LEFT JOIN dbo.payment_details pd ON pd.RegNo = r.RegNo
+    LEFT JOIN (SELECT RegNo, pay_status FROM dbo.payment_details
+               UNION ALL SELECT RegNo, pay_status FROM dbo.payment_details_garden
+               UNION ALL SELECT RegNo, pay_status FROM dbo.payment_details_museum) pd ON pd.RegNo = r.RegNo
     LEFT JOIN dbo.payment_status ps ON ps.payment_status_code = pd.pay_status
     ORDER BY r.RegNo;
 END
