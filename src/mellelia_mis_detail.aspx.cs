@@ -148,6 +148,7 @@ namespace visitor_emanegment
                     tr_passport.Visible = false;
                 }
             }
+            Ou1.CloseCon();
 
             if (status.Trim() == "N")
             {
@@ -279,6 +280,7 @@ namespace visitor_emanegment
                 {
                     lbl_header.Text = Microsoft.Security.Application.Encoder.HtmlEncode("Slot Wise Detail Report for " + (string)MyReader["date_visit"] + " (" + (string)MyReader["time"] + ")");
                 }
+                Ou1.CloseCon();
             }
         }
     }

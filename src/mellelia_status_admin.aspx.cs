@@ -255,6 +255,7 @@ namespace visitor_emanegment
                     lbl_msg.Text = "Registration No or Date of birth is Invalid";
                     txt_reg_no.Text = "";                
                 }
+                Ou1.CloseCon();
             }
             else
             {

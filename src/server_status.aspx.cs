@@ -22,6 +22,7 @@ namespace visitor_emanegment
             SqlDataReader dr = Ou1.GetReaderP(cd);
             while (dr.Read())
             { lbl_db_server.Text = Encoder.HtmlEncode((string)dr["dt"]); }
+            Ou1.CloseCon();
         }
     }
 }
