@@ -217,9 +217,7 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            // The role check runs only on the first request. Postbacks rely on having passed it
-            // once.
-            if (IsPostBack == false)
+            // The role check runs on every request, postbacks included.
             {
                 string[] roles_ = System.Web.Security.Roles.GetRolesForUser();
 
@@ -231,9 +229,8 @@ namespace visitor_emanegment
                         return;
                 }
 
-                // false lets the current request finish instead of aborting the thread, so code
-                // after this still runs.
-                Response.Redirect("Error.aspx", false);
+                // The redirect ends the request, so no code after this runs.
+                Response.Redirect("Error.aspx");
             }
         }
     }

@@ -208,8 +208,7 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            // The role check is done only on the first load, not on postbacks.
-            if (IsPostBack == false)
+            // The role check is done on every load, postbacks included.
             {
                 string[] roles_ = System.Web.Security.Roles.GetRolesForUser();
 
@@ -219,8 +218,8 @@ namespace visitor_emanegment
                         return;
                 }
 
-                // false avoids a thread abort, and the request completes normally.
-                Response.Redirect("Error.aspx", false);
+                // The redirect ends the request.
+                Response.Redirect("Error.aspx");
             }
         }
     }

@@ -50,12 +50,12 @@ namespace visitor_emanegment
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
             }
             else
             {
-                Response.Redirect("Error.aspx", false);
+                Response.Redirect("Error.aspx");
             }
 
             Response.Cache.SetExpires(DateTime.UtcNow.AddMinutes(-1));

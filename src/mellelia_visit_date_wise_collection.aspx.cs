@@ -15,12 +15,10 @@ namespace visitor_emanegment
         public utility Ou1 = new utility();
         public tools Ot1 = new tools();
         /// <summary>
-        /// Roles are checked only on the first GET. Postbacks such as the submit click skip this
-        /// block.
+        /// Roles are checked on every request, postbacks such as the submit click included.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] roles;
                 roles = System.Web.Security.Roles.GetRolesForUser();
@@ -35,12 +33,12 @@ namespace visitor_emanegment
                     }
                     else
                     {
-                        Response.Redirect("Error.aspx", false);
+                        Response.Redirect("Error.aspx");
                     }
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
             }
         }

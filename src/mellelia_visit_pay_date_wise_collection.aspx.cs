@@ -23,12 +23,11 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
 
         /// <summary>
-        /// Checked only on the first request, not on postbacks. Unlike the museum and collection1
+        /// Checked on every request, postbacks included. Unlike the museum and collection1
         /// pages, "pao" is not in this page's role list.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] roles = System.Web.Security.Roles.GetRolesForUser();
 
@@ -42,14 +41,13 @@ namespace visitor_emanegment
                     }
                     else
                     {
-                        // With false, the response continues through the lifecycle after the
-                        // redirect is queued.
-                        Response.Redirect("Error.aspx", false);
+                        // The redirect ends the response, so the rest of the lifecycle does not run.
+                        Response.Redirect("Error.aspx");
                     }
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
             }
         }

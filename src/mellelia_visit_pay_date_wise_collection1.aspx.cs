@@ -23,12 +23,11 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
 
         /// <summary>
-        /// The role check runs only on the first request, not on postbacks. Users outside admin,
+        /// The role check runs on every request, postbacks included. Users outside admin,
         /// user, deo or pao are sent to Error.aspx.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] roles = System.Web.Security.Roles.GetRolesForUser();
 
@@ -42,14 +41,14 @@ namespace visitor_emanegment
                     }
                     else
                     {
-                        // Passing false does not end the response, so the rest of the page
-                        // lifecycle still runs after the redirect is queued.
-                        Response.Redirect("Error.aspx", false);
+                        // The redirect ends the response, so the rest of the page lifecycle
+                        // does not run.
+                        Response.Redirect("Error.aspx");
                     }
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
             }
         }

@@ -23,12 +23,11 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
 
         /// <summary>
-        /// Roles are checked only on the first request, not on postbacks. Admin, user, deo and pao
+        /// Roles are checked on every request, postbacks included. Admin, user, deo and pao
         /// are allowed; anyone else goes to Error.aspx.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] roles = System.Web.Security.Roles.GetRolesForUser();
 
@@ -42,14 +41,14 @@ namespace visitor_emanegment
                     }
                     else
                     {
-                        // With false, the redirect does not stop the response, so the remaining
-                        // page lifecycle still executes.
-                        Response.Redirect("Error.aspx", false);
+                        // The redirect ends the response, so the remaining page lifecycle does
+                        // not run.
+                        Response.Redirect("Error.aspx");
                     }
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
             }
         }

@@ -15,12 +15,10 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
 
         /// <summary>
-        /// Roles are checked only on the first GET. Postbacks such as the submit click skip this
-        /// block.
+        /// Roles are checked on every request, postbacks such as the submit click included.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] roles;
                 roles = System.Web.Security.Roles.GetRolesForUser();
@@ -35,14 +33,13 @@ namespace visitor_emanegment
                     }
                     else
                     {
-                        // Passing false lets the page lifecycle keep running after the redirect is
-                        // queued.
-                        Response.Redirect("Error.aspx", false);
+                        // The redirect ends the response; the page lifecycle does not run on.
+                        Response.Redirect("Error.aspx");
                     }
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
             }
         }

@@ -206,5 +206,35 @@ namespace visitor_tests
             await a.Get("mellelia_MIS.aspx");
             Assert.Equal("Error.aspx", a.Redirects[0]);
         }
+
+        /// <summary>A member of staff the page does not admit gets only the redirect, and so does one who signed out
+        /// (in another tab) and then submits the report still open.</summary>
+        [Theory]
+        [InlineData("mellelia_status.aspx")]
+        [InlineData("Old-Mellelia.aspx")]
+        [InlineData("Old-Mellelia_Museum.aspx")]
+        [InlineData("mellelia_visit_pay_date_wise_collection.aspx")]
+        [InlineData("mellelia_visit_pay_date_wise_collection1.aspx")]
+        [InlineData("mellelia_visit_pay_date_wise_collection_museum.aspx")]
+        [InlineData("mellelia_visitdate_wise_payment.aspx")]
+        [InlineData("mellelia_visitdate_wise_payment_museum.aspx")]
+        [InlineData("mellelia_visit_date_wise_collection.aspx")]
+        [InlineData("mellelia_visit_date_wise_collection_museum.aspx")]
+        public async Task Reports_give_only_the_redirect_to_staff_they_do_not_admit(string page)
+        {
+            var j = await Staff("rep_jtcp");
+            j.FollowRedirects = false;
+            await j.Get(page);
+            Assert.Equal(new[] { "Error.aspx" }, j.Redirects);
+            Assert.Empty(j.Doc.Forms);
+            var b = await Staff();
+            await b.Get(page);
+            b.Set("txt_doa_frm", "01/02/2037").Set("txt_doa_to", "11/03/2037");
+            await b.Fetch("ZALVALIN/Sign_Out.aspx");
+            b.FollowRedirects = false;
+            await b.Click("btn_Submit");
+            Assert.Equal(new[] { "Error.aspx" }, b.Redirects);
+            Assert.Empty(b.Doc.Forms);
+        }
     }
 }
