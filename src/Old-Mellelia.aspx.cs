@@ -39,10 +39,10 @@ namespace visitor_emanegment
 
         protected void btn_Submit_Click(object sender, EventArgs e)
         {
-            // The typed dates go into the heading as they were entered. The query range below is
+            // The typed dates go into the heading HTML-encoded. The query range below is
             // built from the parsed dates instead.
             string inner_mellelia = "<div align='center' style='text-decoration: underline'><strong>" +
-            "Report From " + txt_doa_frm.Text.Trim() + " to " + txt_doa_to.Text.Trim() + "</strong></div><br/>";
+            "Report From " + Microsoft.Security.Application.Encoder.HtmlEncode(txt_doa_frm.Text.Trim()) + " to " + Microsoft.Security.Application.Encoder.HtmlEncode(txt_doa_to.Text.Trim()) + "</strong></div><br/>";
 
             inner_mellelia = inner_mellelia + "<table border='1'><tr><td>Approved Requests</td>" +
                       "<td>Rejected Requests</td><td>Pending Requests</td><td>Total Registration</td>" +

@@ -40,9 +40,9 @@ namespace visitor_emanegment
         protected void btn_Submit_Click(object sender, EventArgs e)
         {
             // This is the same report as the visit page, but it reads the _museum tables. The
-            // heading echoes the typed dates.
+            // heading echoes the typed dates, HTML-encoded.
             string inner_mellelia = "<div align='center' style='text-decoration: underline'><strong>" +
-            "Report From " + txt_doa_frm.Text.Trim() + " to " + txt_doa_to.Text.Trim() + "</strong></div><br/>";
+            "Report From " + Microsoft.Security.Application.Encoder.HtmlEncode(txt_doa_frm.Text.Trim()) + " to " + Microsoft.Security.Application.Encoder.HtmlEncode(txt_doa_to.Text.Trim()) + "</strong></div><br/>";
 
             inner_mellelia = inner_mellelia + "<table border='1'><tr><td>Approved Requests</td>" +
                       "<td>Rejected Requests</td><td>Pending Requests</td><td>Total Registration</td>" +

@@ -58,7 +58,7 @@ namespace visitor_emanegment
             DataSet ds = Ou1.fillGridP(cmd);
             if (ds.Tables[0].Rows.Count > 0)
             {
-                lblHeader.Text = "Report of Visitors Registration Charges Collected <br/> for Visiting RB From " + txt_doa_frm.Text.Trim() + " To " + txt_doa_to.Text.Trim();
+                lblHeader.Text = "Report of Visitors Registration Charges Collected <br/> for Visiting RB From " + Microsoft.Security.Application.Encoder.HtmlEncode(txt_doa_frm.Text.Trim()) + " To " + Microsoft.Security.Application.Encoder.HtmlEncode(txt_doa_to.Text.Trim());
 
                 // The footer handler reads this DataSource back as a DataTable, so it must stay a
                 // DataTable.

@@ -62,7 +62,7 @@ namespace visitor_emanegment
             DataSet ds = Ou1.fillGridP(cmd);
             if (ds.Tables[0].Rows.Count > 0)
             {
-                lblHeader.Text = "Visit Date Wise Payment Report From " + txt_doa_frm.Text.Trim() + " To " + txt_doa_to.Text.Trim() ;
+                lblHeader.Text = "Visit Date Wise Payment Report From " + Microsoft.Security.Application.Encoder.HtmlEncode(txt_doa_frm.Text.Trim()) + " To " + Microsoft.Security.Application.Encoder.HtmlEncode(txt_doa_to.Text.Trim()) ;
 
                 // The totals are read from the first row only, so the procedure must repeat the
                 // grand totals on every row. They are set before DataBind because the footer is
