@@ -21,28 +21,30 @@ namespace visitor_emanegment
 
 
         /// <summary>
-        /// The role check and default date run only on the first request; postbacks keep the date
-        /// and slot the user chose.
+        /// The role check runs on every request; the default date only on the first, so postbacks
+        /// keep the date and slot the user chose.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
 
                 string[] role = System.Web.Security.Roles.GetRolesForUser();
                 
                 if (Ou1.allow_roles(new string[] { "user", "officer", "admin", "poi"}, role))
                 {
-                    // The date defaults to today. The search window passed to time() runs from
-                    // this date up to the start of the next day.
-                    txt_visit_date.Text = DateTime.Today.ToString("dd/MM/yyyy");
-                    String str = Ot1.getddmmyy(txt_visit_date.Text.Trim());
-                    DateTime dt = System.Convert.ToDateTime(str).AddDays(1); 
-                    time(str, dt);
+                    if (!IsPostBack)
+                    {
+                        // The date defaults to today. The search window passed to time() runs from
+                        // this date up to the start of the next day.
+                        txt_visit_date.Text = DateTime.Today.ToString("dd/MM/yyyy");
+                        String str = Ot1.getddmmyy(txt_visit_date.Text.Trim());
+                        DateTime dt = System.Convert.ToDateTime(str).AddDays(1); 
+                        time(str, dt);
+                    }
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
                 
             }

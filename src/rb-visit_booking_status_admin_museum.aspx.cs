@@ -22,23 +22,25 @@ namespace visitor_emanegment
         //---------------------
         protected void Page_Load(object sender, EventArgs e)
         {
-            // The role check and default date run only on the first request; postbacks keep the
-            // chosen date and slot.
-            if (!IsPostBack)
+            // The role check runs on every request; the default date only on the first, so
+            // postbacks keep the chosen date and slot.
             {
 
                 string[] role = System.Web.Security.Roles.GetRolesForUser();
                 
                 if (Ou1.allow_roles(new string[] { "user", "officer", "admin", "poi"}, role))
                 {
-                    txt_visit_date.Text = DateTime.Today.ToString("dd/MM/yyyy");
-                    String str = Ot1.getddmmyy(txt_visit_date.Text.Trim());
-                    DateTime dt = System.Convert.ToDateTime(str).AddDays(1); 
-                    time(str, dt);
+                    if (!IsPostBack)
+                    {
+                        txt_visit_date.Text = DateTime.Today.ToString("dd/MM/yyyy");
+                        String str = Ot1.getddmmyy(txt_visit_date.Text.Trim());
+                        DateTime dt = System.Convert.ToDateTime(str).AddDays(1); 
+                        time(str, dt);
+                    }
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
                 
             }

@@ -26,10 +26,10 @@ namespace visitor_emanegment
                         BindData();
                 }
                 else
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
             }
             else
-                Response.Redirect("Error.aspx", false);
+                Response.Redirect("Error.aspx");
 
             Response.Cache.SetExpires(DateTime.UtcNow.AddMinutes(-1));
             Response.Cache.SetCacheability(HttpCacheability.NoCache);

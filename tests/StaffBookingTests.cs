@@ -18,6 +18,7 @@ namespace visitor_tests
             users = true;
             site.AddUser("sb_admin", "admin", "Admin#pass1");
             site.AddUser("sb_user", "user", "User#pass11");
+            site.AddUser("sb_poi", "jtcp", "Jtcp#pass1");
         }
 
         static DateTime Day(int days) => DateTime.Today.AddDays(days);
@@ -170,6 +171,40 @@ namespace visitor_tests
                 await b.Get(page);
                 Assert.Equal("Error.aspx", b.Redirects.FirstOrDefault());
             }
+        }
+
+        [Theory]
+        [InlineData("slot_management.aspx", "txt_visit_date", "slot_info", 149)]
+        [InlineData("slot_management_museum.aspx", "txt_visit_date_museum", "slot_info_museum", 150)]
+        [InlineData("rb-visit_booking_status_admin_garden.aspx", null, null, 0)]
+        [InlineData("rb-visit_booking_status_admin_museum.aspx", null, null, 0)]
+        public async Task Other_roles_and_staff_signed_out_meanwhile_get_only_the_redirect(string page, string box, string table, int days)
+        {
+            var j = await As("sb_poi", "Jtcp#pass1");
+            j.FollowRedirects = false;
+            await j.Get(page);
+            Assert.Equal(new[] { "Error.aspx" }, j.Redirects);
+            Assert.DoesNotContain("__VIEWSTATE", j.Html);
+
+            var a = await As("sb_admin", "Admin#pass1");
+            var d = Day(days);
+            if (box != null) await Open(a, box, d);
+            await a.Get(page);
+            if (box != null)
+            {
+                a.Set("txtCalender", Dmy(d));
+                await a.Click("btnOK");
+                a.Set("chkActiveIdle_0", "on");
+            }
+            var (url, html, doc) = (a.Url, a.Html, a.Doc);
+            await a.Get("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
+            (a.Url, a.Html, a.Doc) = (url, html, doc);
+            a.FollowRedirects = false;
+            await a.Click(box != null ? "btnSubmit" : "btn_next");
+            Assert.Equal(new[] { "Error.aspx" }, a.Redirects);
+            Assert.DoesNotContain("__VIEWSTATE", a.Html);
+            if (table != null)
+                Assert.Empty(site.Db("select 1 from " + table + " where slot_date_time::date = '" + d.ToString("yyyy-MM-dd") + "' and activeidle"));
         }
 
         [Theory]
