@@ -17,11 +17,10 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!(this.Page.IsPostBack))
             {
                 String[] rolename = Roles.GetRolesForUser();
-                // Only admin and user may reschedule. Everyone else is redirected, with
-                // endResponse false so the current thread is not aborted.
+                // Only admin and user may reschedule, on every request (postbacks too). Everyone
+                // else is redirected, and the request ends there.
                 if (Ou1.allow_roles(new String[] { "admin", "user" }, rolename))
                 {
                     // The search calendar starts at today, so past dates cannot be picked for
@@ -42,7 +41,7 @@ namespace visitor_emanegment
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
             }
         }

@@ -21,11 +21,10 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!(this.Page.IsPostBack))
             {
                 String[] rolename = Roles.GetRolesForUser();
-                // Only admin and user may reschedule museum visits. Everyone else is redirected
-                // without aborting the thread.
+                // Only admin and user may reschedule museum visits, on every request (postbacks
+                // too). Everyone else is redirected, and the request ends there.
                 if (Ou1.allow_roles(new String[] { "admin", "user" }, rolename))
                 {
                     // Unlike reschedule.aspx, this page sets no role-based start date for
@@ -34,7 +33,7 @@ namespace visitor_emanegment
                 }
                 else
                 {
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
                 }
             }
         }

@@ -218,6 +218,31 @@ namespace visitor_tests
         }
 
         [Theory]
+        [InlineData("", "reschedule.aspx")]
+        [InlineData("_museum", "reschedule_museum.aspx")]
+        public async Task Other_roles_and_staff_signed_out_meanwhile_get_only_the_redirect(string s, string page)
+        {
+            var j = await Staff("jtcp");
+            j.FollowRedirects = false;
+            await j.Get(page);
+            Assert.Equal(new[] { "Error.aspx" }, j.Redirects);
+            Assert.DoesNotContain("__VIEWSTATE", j.Html);
+
+            var d = NewDay();
+            var v = Request(s, Slot(s, d.AddHours(10)), "true");
+            var b = await Staff();
+            await b.Get(page);
+            var (url, html, doc) = (b.Url, b.Html, b.Doc);
+            await b.Get("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
+            (b.Url, b.Html, b.Doc) = (url, html, doc);
+            b.FollowRedirects = false;
+            b.Set("txt_dob", Dmy(d));
+            await b.Click("btn_search");
+            Assert.Equal(new[] { "Error.aspx" }, b.Redirects);
+            Assert.DoesNotContain(v.reg, b.Html);
+        }
+
+        [Theory]
         [InlineData("clear_waiting_list.aspx")]
         [InlineData("clear_waiting_Garden.aspx")]
         [InlineData("clear_waiting_museum.aspx")]
