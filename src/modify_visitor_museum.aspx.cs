@@ -22,7 +22,6 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] ar_roles;
                 ar_roles = Roles.GetRolesForUser();

@@ -209,6 +209,22 @@ namespace visitor_tests
             Assert.Equal("Error.aspx", g.Redirects[0]);
         }
 
+        [Fact]
+        public async Task Admin_signed_out_meanwhile_searching_on_modify_visitor_museum_gets_only_the_redirect()
+        {
+            string name = Uniq("Signed Out"), reg = Book(true, name)[0];
+            var b = await Staff("admin");
+            await b.Get("modify_visitor_museum.aspx");
+            var (url, html, doc) = (b.Url, b.Html, b.Doc);
+            await b.Get("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
+            (b.Url, b.Html, b.Doc) = (url, html, doc);
+            b.FollowRedirects = false;
+            b.Set("txt_reg_no", reg).Set("txt_name_search", "");
+            await b.Click("btn_search");
+            Assert.Equal(new[] { "Error.aspx" }, b.Redirects);
+            Assert.DoesNotContain(reg, b.Html);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
