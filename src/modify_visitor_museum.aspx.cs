@@ -149,6 +149,7 @@ namespace visitor_emanegment
                     status_code = dr["status_code"].ToString().Trim();
                 }
             }
+            Ou1.CloseCon();
            bind_district();
            ddl_district.SelectedValue = dis_code;
             if (status_code.Trim() == "N")

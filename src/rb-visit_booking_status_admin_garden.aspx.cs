@@ -225,6 +225,7 @@ namespace visitor_emanegment
 
                     }
                 }
+                Ou1.CloseCon();
             }
             catch (Exception exx)
             {

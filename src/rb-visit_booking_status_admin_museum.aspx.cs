@@ -216,6 +216,7 @@ namespace visitor_emanegment
 
                     }
                 }
+                Ou1.CloseCon();
             }
             catch (Exception exx)
             {
