@@ -40,7 +40,7 @@ namespace visitor_emanegment
         #region Methods
         void BindData()
         {
-            string Ls_sql = @"select distinct(convert(char(10),slot_date_time,101)) as 'slotdates'
+            string Ls_sql = @"select distinct(convert(char(10),slot_date_time,111)) as 'slotdates'
                                     from slot_info  
                                     where slot_date_time > getdate()  
                                     order by slotdates";
