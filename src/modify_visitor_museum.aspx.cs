@@ -22,7 +22,6 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] ar_roles;
                 ar_roles = Roles.GetRolesForUser();
@@ -150,6 +149,7 @@ namespace visitor_emanegment
                     status_code = dr["status_code"].ToString().Trim();
                 }
             }
+            Ou1.CloseCon();
            bind_district();
            ddl_district.SelectedValue = dis_code;
             if (status_code.Trim() == "N")

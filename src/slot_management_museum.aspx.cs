@@ -26,10 +26,10 @@ namespace visitor_emanegment
                         BindData();
                 }
                 else
-                    Response.Redirect("Error.aspx", false);
+                    Response.Redirect("Error.aspx");
             }
             else
-                Response.Redirect("Error.aspx", false);
+                Response.Redirect("Error.aspx");
 
             Response.Cache.SetExpires(DateTime.UtcNow.AddMinutes(-1));
             Response.Cache.SetCacheability(HttpCacheability.NoCache);
@@ -40,7 +40,7 @@ namespace visitor_emanegment
         #region Methods
         void BindData()
         {
-            string Ls_sql = @"select distinct(convert(char(10),slot_date_time,101)) as 'slotdates'
+            string Ls_sql = @"select distinct(convert(char(10),slot_date_time,111)) as 'slotdates'
                                     from slot_info_museum  
                                     where slot_date_time > getdate()  
                                     order by slotdates";
