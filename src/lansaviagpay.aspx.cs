@@ -174,7 +174,7 @@ namespace visitor_emanegment
                     DataSet dsR = Ou1.fillGridP(cmdR);
                     if (dsR.Tables[0].Rows.Count <= 0)
                     {
-                        payement_update(BankRefNo, Convert.ToInt32(Amount), RB_REF_NO, Status);
+                        payement_update(BankRefNo, Convert.ToDouble(Amount), RB_REF_NO, Status);
                     }
                     Msg_result = " Sorry, due to transaction cancellation/failure your Request to visit Crestmoor Palace Museum is not registred. Please try again. ";
                     div_status.InnerHtml = Msg_result;
@@ -188,7 +188,7 @@ namespace visitor_emanegment
                     DataSet dsR = Ou1.fillGridP(cmdR);
                     if (dsR.Tables[0].Rows.Count <= 0)
                     {
-                        payement_update(BankRefNo, Convert.ToInt32(Amount), RB_REF_NO, Status);
+                        payement_update(BankRefNo, Convert.ToDouble(Amount), RB_REF_NO, Status);
                     }
                     Msg_result = " Sorry, due to transaction cancellation/failure your Request to visit Crestmoor Palace is not registred. Please try again. ";
                     div_status.InnerHtml = Msg_result;
@@ -197,6 +197,13 @@ namespace visitor_emanegment
             }
             catch (Exception)
             {
+                // Once the payment is recorded, Msg_result holds its message; a failure after it (the
+                // SMS lookup or sending) leaves that message shown.
+                if (Msg_result != string.Empty)
+                {
+                    div_status.InnerHtml = Msg_result;
+                    return;
+                }
                 Msg_result = "Invalid Transaction";
 
                 div_status.InnerText = Msg_result;
