@@ -224,6 +224,14 @@ namespace visitor_emanegment
             }
             catch (Exception ex)
             {
+                // Once the payment is recorded, result holds its message; a failure after it (the
+                // SMS lookup or sending) leaves that message shown and kept.
+                if (result != string.Empty)
+                {
+                    div_status.InnerHtml = result;
+                    Session["GPay_Result"] = result;
+                    return;
+                }
                 result = "Invalid Transaction";
                 div_status.InnerText = result;
             }
