@@ -19,14 +19,14 @@ namespace visitor_emanegment
                 {
                     if (Session["sn_reg_no"] == null)
                     {
-                        Response.Redirect("RB-Error.aspx", false);
+                        Response.Redirect("RB-Error.aspx");
                     }
 
                     div_status.InnerHtml = Session["GPay_Result"].ToString();
                 }
                 else
                 {
-                    Response.Redirect("RB-Error.aspx", false);
+                    Response.Redirect("RB-Error.aspx");
                 }
             }
         }
