@@ -129,6 +129,7 @@ namespace visitor_emanegment
                     lbl_name.Text = Encoder.HtmlEncode((string)dr["name"]);
 
                 }
+                Ou1.CloseCon();
                 int fee = Ot1.cal_cost(Session["sn_reg_no"].ToString().Trim());
                 lbl_cost.Text = fee.ToString();
             }
@@ -173,6 +174,7 @@ namespace visitor_emanegment
                     lbl_name.Text = Encoder.HtmlEncode((string)dr["name"]);
 
                 }
+                Ou1.CloseCon();
                 int fee = Ot1.cal_cost_museum(Session["sn_reg_no"].ToString().Trim());
                 lbl_cost.Text = fee.ToString();
             }
@@ -217,6 +219,7 @@ namespace visitor_emanegment
                     lbl_name.Text = Encoder.HtmlEncode((string)dr["name"]);
 
                 }
+                Ou1.CloseCon();
                 int fee = Ot1.cal_cost_garden(Session["sn_reg_no"].ToString().Trim());
                 lbl_cost.Text = fee.ToString();
             }
@@ -335,8 +338,13 @@ namespace visitor_emanegment
         /// </summary>
         protected void btn_cancel_Click(object sender, EventArgs e)
         {
-
-
+            // Without a booking number in the session (it has expired) there is nothing to cancel,
+            // so the user is sent to the error page, as Page_Load does.
+            if (Session["sn_reg_no"] == null)
+            {
+                Response.Redirect("RB-Error.aspx", false);
+                return;
+            }
             payement_update("NA", 0, Session["sn_reg_no"].ToString().Trim().ToString(), "C");
             Response.Redirect("lansavia.aspx", false);
         }

@@ -90,6 +90,7 @@ namespace visitor_emanegment
                     lbl_name.Text = Encoder.HtmlEncode((string)dr["name"]);
                    
                 }
+                Ou1.CloseCon();
                 int amount = Ot1.cal_cost(Session["sn_reg_no"].ToString().Trim());
                 lbl_cost.Text = amount.ToString();
                 
@@ -141,6 +142,7 @@ namespace visitor_emanegment
                     lbl_name.Text = Encoder.HtmlEncode((string)dr["name"]);
                    
                 }
+                Ou1.CloseCon();
                 int amount = Ot1.cal_cost_museum(Session["sn_reg_no"].ToString().Trim());
                 lbl_cost.Text = amount.ToString();
 
@@ -212,6 +214,11 @@ namespace visitor_emanegment
 
         protected void btn_cancel_Click(object sender, EventArgs e)
         {           
+            if (Session["sn_reg_no"] == null)
+            {
+                Response.Redirect("RB-Error.aspx", false);
+                return;
+            }
             payement_update("NA", 0, Session["sn_reg_no"].ToString().Trim().ToString(), "C");
             Response.Redirect("lansavia.aspx", false);
         }
