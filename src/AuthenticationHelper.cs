@@ -2,6 +2,7 @@ using System;
 using System.IdentityModel.Selectors;
 using System.Web;
 using System.Data.SqlClient;
+using System.Configuration;
 
 namespace visitor_emanegment
 {
@@ -35,8 +36,8 @@ namespace visitor_emanegment
         {
         
             // Both values are trimmed first, so leading or trailing spaces in either credential
-            // still match.
-            if (userName.Trim() == "demo_user" && password.Trim() == "PASSWORD_PLACEHOLDER")
+            // still match. The accepted pair is the service_user_name / service_password settings.
+            if (userName.Trim() == ConfigurationManager.AppSettings["service_user_name"] && password.Trim() == ConfigurationManager.AppSettings["service_password"])
             {
                 return true;
             }
