@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
@@ -156,21 +158,69 @@ namespace visitor_tests
             else Assert.Equal("rb-visit.aspx", b.Redirects[0]);
         }
 
-        [Fact]
-        public async Task A_bank_failure_for_a_museum_number_leaves_a_counter_payment_alone()
+        /// <summary>Posts the bank's answer, encrypted with the bank key, to lansaviagpay.aspx; returns the page.</summary>
+        async Task<string> Bank(string answer)
         {
             string root = Environment.GetEnvironmentVariable("VISITOR_ROOT") ?? Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
             using var aes = Aes.Create();
             aes.Key = Convert.FromBase64String(File.ReadAllText(Path.Combine(root, "src/key/RB-VISIT.key")).Trim());
-            var http = new HttpClient();
-            async Task<string> Bank(string answer) => await (await http.PostAsync(site.BaseUrl + "lansaviagpay.aspx", new FormUrlEncodedContent(new Dictionary<string, string>
+            using var http = new HttpClient();
+            return await (await http.PostAsync(site.BaseUrl + "lansaviagpay.aspx", new FormUrlEncodedContent(new Dictionary<string, string>
                 { ["encdata"] = Convert.ToBase64String(aes.EncryptEcb(Encoding.UTF8.GetBytes(answer), PaddingMode.PKCS7)) }))).Content.ReadAsStringAsync();
+        }
+
+        [Fact]
+        public async Task A_bank_failure_for_a_museum_number_leaves_a_counter_payment_alone()
+        {
             site.Db("insert into payment_details_museum (regno, adult, pay_mode, pay_status) values ('RBM/MB1/000000001', 1, 'M', 'P'), ('RBM/MB1/000000002', 1, 'E', 'P')");
             foreach (var reg in new[] { "RBM/MB1/000000001", "RBM/MB1/000000002" })
                 Assert.Contains("Museum is not registred", await Bank("BankRefNo=null|RB_REF_NO=" + reg + "|Amount=50|Status=F|Status_desc=Failure"));
             Assert.Equal("P", site.Db("select pay_status from payment_details_museum where regno = 'RBM/MB1/000000001'")[0][0]);
             Assert.Equal("F", site.Db("select pay_status from payment_details_museum where regno = 'RBM/MB1/000000002'")[0][0]);
             Assert.Contains("Invalid Transaction", await Bank("garbage"));
+        }
+
+        /// <summary>Lines in the site's error logs, where Global.asax logs an exception no page handled.</summary>
+        int Errors()
+        {
+            string dir = Path.Combine(site.SiteRoot, "writereaddata", "log");
+            return Directory.Exists(dir) ? Directory.GetFiles(dir, "error_*.txt").Sum(f => File.ReadAllLines(f).Length) : 0;
+        }
+
+        [Theory]
+        [InlineData("payment.aspx")]
+        [InlineData("payementepay.aspx")]
+        [InlineData("epayment_confirm_page.aspx")]
+        public async Task Without_a_booking_in_the_session_the_payment_pages_send_to_the_error_page(string page)
+        {
+            Browser b;
+            int errors = Errors();
+            if (page == "epayment_confirm_page.aspx")
+            {
+                b = await Choose(Day(8), Slot(8, "09:30"), "F", 1, 0);   // a visitor on the booking page, with no booking yet
+                await b.Get(page);
+            }
+            else
+            {
+                string reg;
+                (b, reg) = await Book(8, "09:30", page == "payment.aspx" ? "Mb Late Bank" : "Mb Late Epay", "9810000005");
+                await b.Get(page);
+                foreach (Cookie c in b.Cookies.GetCookies(new Uri(site.BaseUrl))) c.Expired = c.Name == "ASP.NET_SessionId" || c.Expired;   // the session times out
+                await b.Click("btn_cancel");
+                Assert.Equal("P", site.Db("select pay_status from payment_details where regno = '" + reg + "'")[0][0]);
+            }
+            Assert.Equal("RB-Error.aspx", b.Redirects[0]);
+            Assert.Equal(errors, Errors());
+        }
+
+        [Theory]
+        [InlineData("", "RB/0000901", "Crestmoor Palace is not registred")]
+        [InlineData("_museum", "RBM/MB1/000000901", "Museum is not registred")]
+        public async Task A_bank_failure_with_a_bank_reference_and_a_decimal_amount_marks_the_payment_failed(string t, string reg, string shown)
+        {
+            site.Db($"insert into payment_details{t} (regno, adult, pay_mode, pay_status) values ('{reg}', 1, 'E', 'P')");
+            Assert.Contains(shown, await Bank("BankRefNo=MB0000901|RB_REF_NO=" + reg + "|Amount=50.00|Status=F|Status_desc=Failure"));
+            Assert.Equal(new[] { "F", "MB0000901" }, site.Db($"select pay_status, bank_ref_no from payment_details{t} where regno = '{reg}'")[0]);
         }
     }
 }
