@@ -52,17 +52,14 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            if (Request.IsAuthenticated)
             {
-                if (Request.IsAuthenticated)
-                {
-                    
-                }
-                else
-                {
-                    Response.Redirect("RB-Error.aspx", false);
-                }
-            }            
+                
+            }
+            else
+            {
+                Response.Redirect("RB-Error.aspx");
+            }
         }
 
         /// <summary>
@@ -254,6 +251,7 @@ namespace visitor_emanegment
                     txt_dob.Text = "";
                     txt_reg_no.Text = "";
                 }
+                Ou1.CloseCon();
             }
         }
 

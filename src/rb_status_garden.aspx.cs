@@ -48,16 +48,13 @@ public class rb_status_garden : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!IsPostBack)
+        if (Request.IsAuthenticated)
         {
-            if (Request.IsAuthenticated)
-            {
-                return;
-            }
-            else
-            {
-                Response.Redirect("RB-Error.aspx", false);
-            }
+            return;
+        }
+        else
+        {
+            Response.Redirect("RB-Error.aspx");
         }
     }
     private void cancel_visit(string reg_no)
@@ -219,6 +216,7 @@ public class rb_status_garden : System.Web.UI.Page
                 txt_dob.Text = "";
                 txt_reg_no.Text = "";
             }
+            Ou1.CloseCon();
 
         }
         else

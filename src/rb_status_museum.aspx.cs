@@ -20,17 +20,13 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            if (Request.IsAuthenticated)
             {
-                if (Request.IsAuthenticated)
-                {
-                   
-                }
-                else
-                {
-                    Response.Redirect("RB-Error.aspx", false);
-                }
-
+               
+            }
+            else
+            {
+                Response.Redirect("RB-Error.aspx");
             }
 
         }
@@ -222,6 +218,7 @@ namespace visitor_emanegment
                 txt_dob.Text = "";
                 txt_reg_no.Text = "";
             }
+            Ou1.CloseCon();
 
         }
 

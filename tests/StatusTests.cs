@@ -152,6 +152,23 @@ namespace visitor_tests
         }
 
         [Theory]
+        [InlineData("lansavia.aspx", "RB/0077004")]
+        [InlineData("lansavia_garden.aspx", "RB/GRD/0000077004")]
+        [InlineData("lansavia_museum.aspx", "RB/MUS/0000077004")]
+        public async Task A_lookup_sent_after_the_visitors_ticket_lapsed_goes_to_the_error_page(string home, string reg)
+        {
+            site.Db($"insert into visitor_request{Suffix(home)} (registration_no, slot_id, name, dob, state, district, visitor_no, approval) values ('{reg}', 77001, 'St Lapsed', '1985-06-15', '01', '001', 1, true)");
+            var b = new Browser(site);
+            await b.Get(home);
+            await b.Click("lnk_status");
+            b.Cookies.GetCookies(b.Url)[".RBVISIT"].Expired = true;
+            b.Set("txt_reg_no", reg).Set("txt_dob", "15/06/1985");
+            await b.Click("btn_submit");
+            Assert.Equal("RB-Error.aspx", b.Redirects.FirstOrDefault());
+            Assert.DoesNotContain("St Lapsed", b.Html);
+        }
+
+        [Theory]
         [InlineData("norsatix-status.aspx")]
         [InlineData("rb-status_garden.aspx")]
         [InlineData("rb-status_museum.aspx")]
