@@ -47,23 +47,22 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            string[] roles = System.Web.Security.Roles.GetRolesForUser();
+            if (Ou1.allow_roles(new String[] { "user", "officer", "admin", "poi" }, roles))
             {
-                 string[] roles = System.Web.Security.Roles.GetRolesForUser();
-                 if (Ou1.allow_roles(new String[] { "user", "officer", "admin", "poi" }, roles))
-                 {
-                     
+                if (!IsPostBack)
+                {
                      txt_visit_date.Text = DateTime.Today.ToString("dd/MM/yyyy");
                      string str_visit_date = Ot1.getddmmyy(txt_visit_date.Text.Trim());
 
                      DateTime dt_visit_date = Convert.ToDateTime(str_visit_date).AddDays(1);
 
                      time(str_visit_date, dt_visit_date);
-                 }
-                 else
-                 {
-                     Response.Redirect("Error.aspx", false);
-                 }
+                }
+            }
+            else
+            {
+                Response.Redirect("Error.aspx");
             }
             
         }
@@ -280,6 +279,7 @@ namespace visitor_emanegment
                         lbl_slot_status.Text = Microsoft.Security.Application.Encoder.HtmlEncode("Slot Status :"+sltcnt.ToString()+ " : Day Status :" + daycnt.ToString());
                     }
                 }
+                Ou1.CloseCon();
                 
             }
             catch (Exception)

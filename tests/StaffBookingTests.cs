@@ -160,6 +160,20 @@ namespace visitor_tests
         }
 
         [Fact]
+        public async Task A_date_changed_after_signing_out_in_another_tab_goes_to_the_error_page()
+        {
+            var b = await As("sb_user", "User#pass11");
+            await b.Get("norsatix-visit_booking_status.aspx");
+            var (url, html, doc) = (b.Url, b.Html, b.Doc);
+            await b.Get("ZALVALIN/Sign_Out.aspx");
+            (b.Url, b.Html, b.Doc) = (url, html, doc);
+            b.Set("txt_visit_date", Dmy(Day(5)));
+            await b.PostBack("txt_visit_date");
+            Assert.Equal("Error.aspx", b.Redirects.FirstOrDefault());
+            Assert.Null(b.Find("ddl_slot"));
+        }
+
+        [Fact]
         public async Task Other_roles_are_sent_away_from_the_staff_booking_pages()
         {
             site.AddUser("sb_jtcp", "jtcp", "Jtcp#pass1");
