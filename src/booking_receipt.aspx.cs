@@ -112,6 +112,7 @@ namespace visitor_emanegment
                     lbl_visitor_no.Text = adultname + " " + childrenname;
                    
                 }
+                Ou1.CloseCon();
                 // The cost routine is chosen by the same length and "GRD" rule as the query, so
                 // the amount comes from the same table family as the receipt rows.
                 if (Session["sn_reg_no"].ToString().Trim().Length == 17)
