@@ -109,13 +109,14 @@ namespace visitor_tests
 
             await b.Get(confirmation);
             Assert.Equal("Error.aspx", b.Redirects[0]);
-            if (site_ != "") return;
             var c = new Browser(site);
-            await c.Get("lansavia.aspx");
+            await c.Get("lansavia" + site_ + ".aspx");
             await c.Click("lnk_status");
             c.Set("txt_reg_no", reg).Set("txt_dob", "02/03/1975");
             await c.Click("btn_submit");
             Assert.Contains("Approved", c.Text);
+            await c.Get(System.Text.RegularExpressions.Regex.Match(c.Find("lnk_permision").GetAttribute("onclick"), @"print_permission\.aspx\?\d+").Value);
+            Assert.Contains("At the time of visit you need to pay Rs.", c.Text);
         }
 
         [Fact]
