@@ -110,13 +110,14 @@ namespace visitor_tests
 
             await b.Get(confirmation);
             Assert.Equal("Error.aspx", b.Redirects[0]);
-            if (site_ != "") return;
             var c = new Browser(site);
-            await c.Get("lansavia.aspx");
+            await c.Get("lansavia" + site_ + ".aspx");
             await c.Click("lnk_status");
             c.Set("txt_reg_no", reg).Set("txt_dob", "02/03/1975");
             await c.Click("btn_submit");
             Assert.Contains("Approved", c.Text);
+            await c.Get(System.Text.RegularExpressions.Regex.Match(c.Find("lnk_permision").GetAttribute("onclick"), @"print_permission\.aspx\?\d+").Value);
+            Assert.Contains("At the time of visit you need to pay Rs.", c.Text);
         }
 
         [Fact]
@@ -158,6 +159,20 @@ namespace visitor_tests
 
             await Choose(a, "norsatix-visit_booking_status.aspx", d, "11:00 AM", "F", 8, 3);
             Assert.Contains("More than 10 persons are not allowed in family group", a.Text);
+        }
+
+        [Fact]
+        public async Task A_date_changed_after_signing_out_in_another_tab_goes_to_the_error_page()
+        {
+            var b = await As("sb_user", "User#pass11");
+            await b.Get("norsatix-visit_booking_status.aspx");
+            var (url, html, doc) = (b.Url, b.Html, b.Doc);
+            await b.Get("ZALVALIN/Sign_Out.aspx");
+            (b.Url, b.Html, b.Doc) = (url, html, doc);
+            b.Set("txt_visit_date", Dmy(Day(5)));
+            await b.PostBack("txt_visit_date");
+            Assert.Equal("Error.aspx", b.Redirects.FirstOrDefault());
+            Assert.Null(b.Find("ddl_slot"));
         }
 
         [Fact]
