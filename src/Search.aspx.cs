@@ -213,6 +213,7 @@ namespace visitor_emanegment
                     tr_passport.Visible = false;
                 }
             }
+            Ou1.CloseCon();
             //---VISITOR PHOTO-------
 
             if (call_type.Trim() == "N")
