@@ -112,12 +112,12 @@ namespace visitor_emanegment
             int sum_total_day = Convert.ToInt32(sum_total_day_str);
             
             Ou1.CloseCon(); 
-            // The daily cap is 875 visitors, e.g. 860 already booked leaves 15. Note this caps the
-            // number of requests taken, not the number of visitors in them.
+            // The daily cap is 875 visitors, e.g. 860 already booked leaves 15 places.
             int max_request_day = 875 - sum_total_day;
            
-            // Without an order by, which waiting requests TOP picks is not defined.
-            SqlCommand Cmd3 = new SqlCommand("select top(@max_request_day)registration_no from visitor_request where slot_id in \r\n            (select  slot_id from slot_info where\r\n                        slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)\r\n            and waiting_approved='true' and approval is null");
+            // The earliest waiting requests by waiting number are taken while their visitors, added
+            // up in that order, fit the places left; none when the day is already full.
+            SqlCommand Cmd3 = new SqlCommand("select registration_no from visitor_request vr where slot_id in \r\n            (select  slot_id from slot_info where\r\n                        slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)\r\n            and waiting_approved='true' and approval is null\r\n            and (select sum(w.visitor_no) from visitor_request w where w.slot_id in \r\n            (select  slot_id from slot_info where\r\n                        slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)\r\n            and w.waiting_approved='true' and w.approval is null and w.waiting_no <= vr.waiting_no) <= @max_request_day\r\n            order by waiting_no");
             Cmd3.Parameters.AddWithValue("@max_request_day", max_request_day);
             Cmd3.Parameters.AddWithValue("@waitingdatefrom", visit_date);
             Cmd3.Parameters.AddWithValue("@waitingdateupto", visit_date.AddDays(1));

@@ -110,14 +110,22 @@ namespace visitor_emanegment
             int sum_visitor_in_slot_int = Convert.ToInt32(sum_visitor_in_slot);
 
             Ou1.CloseCon();
-            // Remaining places are 875 minus that total, e.g. 600 approved leaves 275 requests to
+            // Remaining places are 875 minus that total, e.g. 600 approved leaves 275 visitors to
             // take.
             int limit_remain = 875 - sum_visitor_in_slot_int;
            
-            SqlCommand cmd = new SqlCommand("select top(" + limit_remain + @")registration_no from visitor_request_museum where slot_id in 
+            // The earliest waiting requests by waiting number are taken while their visitors, added
+            // up in that order, fit the limit_remain places; none when the day is already full.
+            SqlCommand cmd = new SqlCommand(@"select registration_no from visitor_request_museum vr where slot_id in 
             (select  slot_id from slot_info_museum where
                         slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)
-            and waiting_approved='true' and approval is null");
+            and waiting_approved='true' and approval is null
+            and (select sum(w.visitor_no) from visitor_request_museum w where w.slot_id in 
+            (select  slot_id from slot_info_museum where
+                        slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)
+            and w.waiting_approved='true' and w.approval is null and w.waiting_no <= vr.waiting_no) <= @limit_remain
+            order by waiting_no");
+            cmd.Parameters.AddWithValue("@limit_remain", limit_remain);
             cmd.Parameters.AddWithValue("@waitingdatefrom", visitdate);
             cmd.Parameters.AddWithValue("@waitingdateupto", visitdate.AddDays(1));
             DataSet ds = Ou1.fillGridP(cmd);

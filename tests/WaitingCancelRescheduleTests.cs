@@ -81,20 +81,33 @@ namespace visitor_tests
             }
         }
 
-        [Fact]
-        public async Task Clearing_the_waiting_list_takes_no_more_requests_than_the_day_has_places_left()
+        [Theory]
+        [InlineData("", "clear_waiting_list.aspx", 870)]
+        [InlineData("_garden", "clear_waiting_Garden.aspx", 870)]
+        [InlineData("_museum", "clear_waiting_museum.aspx", 870)]
+        [InlineData("", "clear_waiting_list.aspx", 880)]
+        [InlineData("_garden", "clear_waiting_Garden.aspx", 880)]
+        [InlineData("_museum", "clear_waiting_museum.aspx", 880)]
+        public async Task Clearing_the_waiting_list_approves_the_earliest_requests_whose_visitors_fit_the_places_left(string s, string page, int approved)
         {
             var d = NewDay();
-            int slot = Slot("", d.AddHours(11));
-            Request("", slot, "true", visitors: 873);
-            var waiting = Enumerable.Range(0, 3).Select(_ => Request("", slot, "null", waiting: true).reg).ToList();
+            int slot = Slot(s, d.AddHours(11));
+            Request(s, slot, "true", visitors: approved);
+            // Waiting numbers 3, 1, 2 with 2, 3 and 3 visitors: 5 places left take number 1 only.
+            var waiting = new[] { (3, 2), (1, 3), (2, 3) }.Select(w =>
+            {
+                string reg = Request(s, slot, "null", visitors: w.Item2, waiting: true).reg;
+                site.Db($"update visitor_request{s} set waiting_no = {w.Item1} where registration_no = '{reg}'");
+                return reg;
+            }).ToList();
             var b = await Staff();
-            await b.Get("clear_waiting_list.aspx");
+            await b.Get(page);
             b.Set("txt_visit_date", Dmy(d));
             await b.Click("btn_search");
             await b.Click("btn_clear_waiting");
-            Assert.Contains("alert('2waiting list approved')", b.Html);
-            Assert.Equal(new[] { 1, 2 }, waiting.GroupBy(r => Row("", r)[0]).Select(g => g.Count()).OrderBy(c => c));
+            bool fits = approved < 875;
+            Assert.Contains($"alert('{(fits ? 1 : 0)}waiting list approved')", b.Html);
+            Assert.Equal(new[] { '|', fits ? 't' : '|', '|' }, waiting.Select(r => Row(s, r)[0]));
         }
 
         [Fact]
