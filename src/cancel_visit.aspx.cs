@@ -44,12 +44,13 @@ namespace visitor_emanegment
         public tools Ot1 = new tools();
         protected void Page_Load(object sender, EventArgs e)
         {
+            String[] roles = Roles.GetRolesForUser();
+            if (!Ou1.allow_roles(new String[] { "admin", "user", }, roles))
+            {
+                Response.Redirect("Error.aspx");
+            }
             if (!IsPostBack)
             {
-                String[] roles = Roles.GetRolesForUser();
-                if (Ou1.allow_roles(new String[] { "admin", "user", }, roles))
-                {
-
                     // The codes RV and AD are left out of the reasons list, so they can't be
                     // picked as a cancellation reason.
                     Ou1.bindddl("select reject_code,reject_name from reject_info where reject_code not in('RV','AD')", ddl_reason, "reject_code", "reject_name");
@@ -57,11 +58,6 @@ namespace visitor_emanegment
                     // The calendar starts at the current time, so past dates can't be picked from
                     // it.
                     calendarButtonExtender.StartDate = DateTime.Now;
-                }
-                else
-                {
-                    Response.Redirect("Error.aspx", false);
-                }
             }
         }
 

@@ -34,7 +34,6 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 String[] roles = Roles.GetRolesForUser();
                 if (Ou1.allow_roles(new String[] { "admin", "user" }, roles))

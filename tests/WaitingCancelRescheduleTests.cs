@@ -243,5 +243,28 @@ namespace visitor_tests
             await b.Get(page);
             Assert.Equal("Error.aspx", b.Redirects.Last());
         }
+
+        [Theory]
+        [InlineData("clear_waiting_list.aspx")]
+        [InlineData("cancel_visit.aspx")]
+        public async Task A_jtcp_member_signed_in_on_the_same_browser_gets_only_the_redirect_from_the_page_and_its_buttons(string page)
+        {
+            var b = await Staff();
+            await b.Get(page);
+            var (doc, url) = (b.Doc, b.Url);
+            string name = "wcr" + Interlocked.Increment(ref serial);
+            site.AddUser(name, "jtcp", "Staff#pass1");
+            await b.SignIn(name, "Staff#pass1");
+            b.FollowRedirects = false;
+            await b.Get(page);
+            Assert.Equal("Error.aspx", b.Redirects.LastOrDefault());
+            Assert.DoesNotContain("btn_search", b.Html);
+
+            (b.Doc, b.Url) = (doc, url);
+            b.Set(page == "cancel_visit.aspx" ? "txt_dob" : "txt_visit_date", Dmy(NewDay()));
+            await b.Click("btn_search");
+            Assert.Equal("Error.aspx", b.Redirects.LastOrDefault());
+            Assert.DoesNotContain("btn_search", b.Html);
+        }
     }
 }
