@@ -42,6 +42,11 @@ namespace visitor_emanegment
         {
             try
             {
+                // The same sign-in check as Page_Load: only signed-in staff record a payment.
+                if (!HttpContext.Current.Request.IsAuthenticated)
+                {
+                    return "Error Occured while payment";
+                }
                 utility U1 = new utility();
 
                 SqlCommand cmd = new SqlCommand("select count(*)cnt from payment_details_museum where regno=@regno and pay_status='P'");
@@ -93,7 +98,7 @@ namespace visitor_emanegment
                 cmd1.Parameters.AddWithValue("@payment_action", confirm_by);
                 cmd1.Parameters.AddWithValue("@visit_type", 2);
                 cmd1.Parameters.AddWithValue("@p_RegNo", regnumber);
-                cmd1.Parameters.AddWithValue("@p_amount_received", Totalpayment);
+                cmd1.Parameters.AddWithValue("@p_amount_received", new tools().cal_cost_museum(regnumber));
                 cmd1.Parameters.AddWithValue("@p_pay_mode", ph_PaymentMode);
                 Boolean res = U1.ExecuteSP("proc_offline_payment_museum", cmd1);
                 if (res)
@@ -157,6 +162,7 @@ namespace visitor_emanegment
                     
                     lbl_name.Text = Microsoft.Security.Application.Encoder.HtmlEncode(dr["name"].ToString());
                 }
+                Ou1.CloseCon();
                 lbl_cost.Text = Microsoft.Security.Application.Encoder.HtmlEncode(Ot1.cal_cost_museum(Session["sn_reg_no"].ToString().Trim()).ToString());
 
             }

@@ -79,6 +79,7 @@ namespace visitor_emanegment
                     lbl_name.Text = Encoder.HtmlEncode((string)dr["name"]);
                    
                 }
+                Ou1.CloseCon();
                 lbl_cost.Text = Ot1.cal_cost(Session["sn_reg_no"].ToString().Trim()).ToString();
             }
             catch (Exception ex)
@@ -150,6 +151,7 @@ namespace visitor_emanegment
                 cmd.CommandText = "SP_payement_update";          
                 cmd.CommandType = CommandType.StoredProcedure;
                 int res = cmd.ExecuteNonQuery();
+                c1.Close();
                 if (res == 0)
                 {
 

@@ -71,6 +71,7 @@ namespace visitor_emanegment
                     lbl_name.Text = Microsoft.Security.Application.Encoder.HtmlEncode((string)dr["name"]);
                    
                 }
+                Ou1.CloseCon();
                 lbl_cost.Text = Microsoft.Security.Application.Encoder.HtmlEncode(Ot1.cal_cost(Session["sn_reg_no"].ToString().Trim()).ToString());
                 
             }
@@ -90,6 +91,11 @@ namespace visitor_emanegment
         {
             try
             {
+                // The same sign-in check as Page_Load: only signed-in staff record a payment.
+                if (!System.Web.HttpContext.Current.Request.IsAuthenticated)
+                {
+                    return "Error Occured while payment";
+                }
                 //check regno is already paid
                 code_src.utility Ou1 = new code_src.utility();
                 SqlCommand cmd_check = new SqlCommand("select count(*)cnt from payment_details where regno=@regno and pay_status='P'");
@@ -138,7 +144,7 @@ namespace visitor_emanegment
                 cmd.Parameters.AddWithValue("@payment_action", payment_action);
                 cmd.Parameters.AddWithValue("@visit_type",1);
                 cmd.Parameters.AddWithValue("@p_RegNo", regnumber);
-                cmd.Parameters.AddWithValue("@p_amount_received", Totalpayment);
+                cmd.Parameters.AddWithValue("@p_amount_received", new code_src.tools().cal_cost(regnumber));
                 cmd.Parameters.AddWithValue("@p_pay_mode", ph_PaymentMode);
                 bool rs = Ou1.ExecuteSP("proc_offline_payment", cmd);
                 if (rs)
