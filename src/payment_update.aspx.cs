@@ -18,20 +18,17 @@ namespace visitor_emanegment
         protected void Page_Load(object sender, EventArgs e)
         {
 
-            if (!IsPostBack)
+            string[] UserRoles = System.Web.Security.Roles.GetRolesForUser();
+            // Only admins may import the bank file here, checked on every request; the redirect
+            // ends the response, so nothing else runs.
+            if (!Ou1.allow_roles(new string[] { "admin" }, UserRoles))
             {
-                string[] UserRoles = System.Web.Security.Roles.GetRolesForUser();
-                // Only admins may import the bank file here; the page redirects without ending the
-                // response, and returns so nothing else runs.
-                if (!Ou1.allow_roles(new string[] { "admin" }, UserRoles))
-                {
-                    Response.Redirect("Error.aspx", false);
-                    return;
-                }
-                else
-                {
-                    div_grid.Visible = false;
-                }
+                Response.Redirect("Error.aspx");
+                return;
+            }
+            else if (!IsPostBack)
+            {
+                div_grid.Visible = false;
             }
         }
 
@@ -87,12 +84,12 @@ namespace visitor_emanegment
                     }
                 }
 
-                // This runs even when nothing was uploaded, so submitting without a file imports
-                // the file left from the last upload.
+                // Only a file uploaded with this submit is imported, never the one left from the
+                // last upload.
                 string save_path_xml_read = Server.MapPath("~/writereaddata/LANSAVIA.XML");
                 string all_str_xml = string.Empty;
 
-                if (File.Exists(save_path_xml_read))
+                if (upXML.HasFile && File.Exists(save_path_xml_read))
                 {
                     all_str_xml = File.ReadAllText(save_path_xml_read);
                 }

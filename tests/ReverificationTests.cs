@@ -181,8 +181,10 @@ namespace visitor_tests
         {
             string reg = await Booking("Rv Admin Xml", "9830000006");
             var u = await Staff("rv_user");
+            u.FollowRedirects = false;
             await u.Get("payment_update.aspx");
             Assert.Equal("Error.aspx", u.Redirects[0]);
+            Assert.Null(u.Find("btnSubmit"));
 
             var b = await Staff();
             await b.Get("payment_update.aspx");
@@ -194,6 +196,8 @@ namespace visitor_tests
             await Upload(b, "btnSubmit", "bank.xml", "text/xml", Xml(reg, "XB000002", 100, "F"));
             Assert.Contains(reg, b.Find("gv1").TextContent);
             Assert.Equal("F,0,XB000002", Pay(reg));
+            await b.Click("btnSubmit");
+            Assert.DoesNotContain(reg, b.Text);
 
             await b.Get("payment_verification_xml.aspx");
             await b.Click("lnk_fileAtt");
