@@ -18,19 +18,16 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            string[] ar_roles;
+            ar_roles = Roles.GetRolesForUser();
+            if (Request.IsAuthenticated)
             {
-                string[] ar_roles;
-                ar_roles = Roles.GetRolesForUser();
-                if (Request.IsAuthenticated)
+                if (Ou1.allow_roles(new string[] { "admin", "user", "deo" }, ar_roles))
                 {
-                    if (Ou1.allow_roles(new string[] { "admin", "user", "deo" }, ar_roles))
-                    {
-                        return;
-                    }
+                    return;
                 }
-                Response.Redirect("Error.aspx");
             }
+            Response.Redirect("Error.aspx");
         }
 
         protected void btn_search_Click(object sender, EventArgs e)

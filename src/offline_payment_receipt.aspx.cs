@@ -12,22 +12,22 @@ namespace visitor_emanegment
         public code_src.tools Ot1 = new code_src.tools();
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            if (Request.IsAuthenticated)
             {
-                if (Request.IsAuthenticated)
+                
+                if (Session["sn_reg_no"] == null)
                 {
-                    
-                    if (Session["sn_reg_no"] == null)
-                    {
-                        Response.Redirect("RB-Error.aspx", false);
-                        return;
-                    }
+                    Response.Redirect("RB-Error.aspx");
+                    return;
+                }
+                if (!IsPostBack)
+                {
                     Bind(Session["sn_reg_no"].ToString().Trim());
                 }
-                else
-                {
-                    Response.Redirect("RB-Error.aspx", false);
-                }
+            }
+            else
+            {
+                Response.Redirect("RB-Error.aspx");
             }
         }
         protected void Bind(string reg_no)
@@ -83,6 +83,7 @@ namespace visitor_emanegment
                       
                     }
                     dr.Close();
+                    Ou1.CloseCon();
                 }
             }
             catch (Exception ex)

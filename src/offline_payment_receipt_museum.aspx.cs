@@ -21,27 +21,23 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            if (Request.IsAuthenticated)
             {
 
-                if (Request.IsAuthenticated)
+                if (Session["sn_reg_no"] == null)
                 {
-
-                    if (Session["sn_reg_no"] == null)
-                    {
-                       Response.Redirect("RB-Error.aspx", false);
-                    }
-                    else
-                    {
-                        Bind(Session["sn_reg_no"].ToString().Trim());
-                       
-                    }
-
+                   Response.Redirect("RB-Error.aspx");
                 }
-                else
+                else if (!IsPostBack)
                 {
-                    Response.Redirect("RB-Error.aspx", false);
+                    Bind(Session["sn_reg_no"].ToString().Trim());
+                   
                 }
+
+            }
+            else
+            {
+                Response.Redirect("RB-Error.aspx");
             }
         }
         protected void Bind(string reg_no)
@@ -121,6 +117,7 @@ namespace visitor_emanegment
                         }
                     }
                     dr.Close();
+                    Ou1.CloseCon();
                 }
             }
             catch (Exception)

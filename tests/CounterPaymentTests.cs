@@ -63,6 +63,12 @@ namespace visitor_tests
             return JsonDocument.Parse(await resp.Content.ReadAsStringAsync()).RootElement.GetProperty("d").GetString();
         }
 
+        /// <summary>The sign-in lapses (as after its timeout) while the page stays open in the browser.</summary>
+        void Lapse(Browser b)
+        {
+            foreach (System.Net.Cookie c in b.Cookies.GetCookies(new Uri(site.BaseUrl))) if (c.Name == ".RBVISIT") c.Expired = true;
+        }
+
         /// <summary>The receipt popup: amount shown, then its e-mail and SMS links.</summary>
         async Task Receipt(Browser b, string page, string reg, string amount)
         {
@@ -116,6 +122,32 @@ namespace visitor_tests
             Assert.Equal("Payment Success.", await Terminal(b, "payment_receipt.aspx", "RC=00&RRN=401100000003&IN=00005000", "1"));
             Assert.Equal("Payment already received", await Terminal(b, "payment_receipt.aspx", "RC=00&RRN=401100000004&IN=00005000", "1"));
             Assert.Equal(new[] { "M", "S", "50", "RC=00&RRN=401100000003&IN=00005000" }, Payment(reg, false));
+        }
+
+        [Theory]
+        [InlineData(false, "Off_payment.aspx", "payment_receipt.aspx")]
+        [InlineData(true, "offline_payment_museum.aspx", "payment_receipt_museum.aspx")]
+        public async Task A_counter_payment_made_after_the_sign_in_lapsed_is_not_recorded(bool museum, string page, string receipt)
+        {
+            string reg = Booking(museum, "Cp Lapsed", 2, 0);
+            var b = await As("cp_deo", "Deo#pass11");
+            await Pay(b, page, reg);
+            Lapse(b);
+            Assert.Equal("Error Occured while payment", await Terminal(b, receipt, "", "2"));
+            Assert.Equal(new[] { "M", "P", "" }, Payment(reg, museum)[..3]);
+        }
+
+        [Fact]
+        public async Task The_museum_counter_search_shows_nothing_once_the_sign_in_lapsed()
+        {
+            string reg = Booking(true, "Cp Lapsed Search", 1, 0);
+            var b = await As("cp_deo", "Deo#pass11");
+            await b.Get("offline_payment_museum.aspx");
+            b.Set("txt_reg_no", reg);
+            Lapse(b);
+            await b.Click("btn_search");
+            Assert.Equal("Error.aspx", b.Redirects[0]);
+            Assert.DoesNotContain(reg, b.Html);
         }
 
         [Fact]
