@@ -55,8 +55,11 @@ namespace visitor_emanegment
                 string textToDecrypt = HttpContext.Current.Request.Form["encdata"];
 
                 // The reply decrypts with the same key file SendToDoubleVerification encrypts
-                // with, into "name=value" pairs joined by '|'.
-                string[] paymentResponce_Params = Ot1.Decrypt(textToDecrypt, Server.MapPath("key//RB-VISIT.key")).Split('|');
+                // with, into "name=value" pairs joined by '|', the last "checkSum=" the MD5 of the
+                // text before it.
+                string decrypted_reply = Ot1.Decrypt(textToDecrypt, Server.MapPath("key//RB-VISIT.key"));
+                string[] paymentResponce_Params = decrypted_reply.Split('|');
+                int checksum_at = decrypted_reply.LastIndexOf("|checkSum=");
 
                 string BankRefNo = "";
                 string reg_no = "";
@@ -88,9 +91,9 @@ namespace visitor_emanegment
                     }
                 }
 
-                // An empty rb_ref_no means the reply named no booking, so nothing is written to
-                // the database.
-                if (reg_no.Trim() != "")
+                // An empty rb_ref_no means the reply named no booking, and a checksum that does not
+                // match means the reply is not the bank's, so nothing is written to the database.
+                if (reg_no.Trim() != "" && checksum_at > 0 && string.Equals(decrypted_reply.Substring(checksum_at + 10).Trim(), Ou1.MD5CalcString(decrypted_reply.Substring(0, checksum_at)), StringComparison.OrdinalIgnoreCase))
                 {
                     bool is_series_change = payement_update(BankRefNo, Convert.ToDouble(amount), reg_no, status);
                     // A null "UpdateAll" means a single booking was re-checked, so the result is
@@ -150,14 +153,12 @@ namespace visitor_emanegment
                     }
                     else
                     {
-                        // In batch mode the booking is marked done only when the update succeeded;
-                        // an unmarked booking is picked again on the next step.
-                        if (is_series_change)
-                        {
-                            Dictionary<string, bool> dicpayment = (Dictionary<string, bool>)Session["UpdateAll"];
-                            dicpayment[reg_no.Trim()] = true;
-                            Session["UpdateAll"] = dicpayment;
-                        }
+                        // In batch mode the booking is marked done whether or not the update
+                        // succeeded, so a failed one is not sent again and again; it stays pending
+                        // for the next batch.
+                        Dictionary<string, bool> dicpayment = (Dictionary<string, bool>)Session["UpdateAll"];
+                        dicpayment[reg_no.Trim()] = true;
+                        Session["UpdateAll"] = dicpayment;
                         // Each reply starts the next gateway request, so the batch moves forward
                         // one booking per round trip through the bank.
                         DoubleVerificationGateway();

@@ -72,7 +72,9 @@ public class payment_re_verification_museum1 : System.Web.UI.Page
         {
             #region decrypting & getting data
             string enkey = System.Web.HttpContext.Current.Request.Form["encdata"];
-            string[] responsedata = Ot1.Decrypt(enkey, Server.MapPath("key//RB-VISIT.key")).Split('|');
+            string decrypted = Ot1.Decrypt(enkey, Server.MapPath("key//RB-VISIT.key"));
+            string[] responsedata = decrypted.Split('|');
+            int checksum_at = decrypted.LastIndexOf("|checkSum=");
             string sbino = string.Empty;
             string regno = string.Empty;
             string tot = string.Empty;
@@ -98,7 +100,7 @@ public class payment_re_verification_museum1 : System.Web.UI.Page
             }
             #endregion
             #region vaidate key and update visit db
-            if (regno.Trim() != "")
+            if (regno.Trim() != "" && checksum_at > 0 && string.Equals(decrypted.Substring(checksum_at + 10).Trim(), Ou1.MD5CalcString(decrypted.Substring(0, checksum_at)), StringComparison.OrdinalIgnoreCase))
             {
                 bool updated = payement_update(sbino, Convert.ToDouble(tot), regno, stat);
                     #region further process
@@ -151,13 +153,10 @@ public class payment_re_verification_museum1 : System.Web.UI.Page
                     }
                     else
                     {
-                        if (updated)
-                        {
-                            Dictionary<string, bool> dd;
-                            dd = (Dictionary<string, bool>)Session["UpdateAll"];
-                            dd[regno.Trim()] = true;
-                            Session["UpdateAll"] = dd;
-                        }
+                        Dictionary<string, bool> dd;
+                        dd = (Dictionary<string, bool>)Session["UpdateAll"];
+                        dd[regno.Trim()] = true;
+                        Session["UpdateAll"] = dd;
                         DoubleVerificationGateway();
                     }
                     #endregion
