@@ -63,10 +63,10 @@ namespace visitor_tests
             return JsonDocument.Parse(await resp.Content.ReadAsStringAsync()).RootElement.GetProperty("d").GetString();
         }
 
-        /// <summary>The sign-in lapses (as after its timeout) while the page stays open in the browser.</summary>
-        void Lapse(Browser b)
+        /// <summary>The sign-in (.RBVISIT) or the session lapses, as after its timeout, while the page stays open in the browser.</summary>
+        void Lapse(Browser b, string cookie = ".RBVISIT")
         {
-            foreach (System.Net.Cookie c in b.Cookies.GetCookies(new Uri(site.BaseUrl))) if (c.Name == ".RBVISIT") c.Expired = true;
+            foreach (System.Net.Cookie c in b.Cookies.GetCookies(new Uri(site.BaseUrl))) if (c.Name == cookie) c.Expired = true;
         }
 
         /// <summary>The receipt popup: amount shown, then its e-mail and SMS links.</summary>
@@ -135,6 +135,25 @@ namespace visitor_tests
             Lapse(b);
             Assert.Equal("Error Occured while payment", await Terminal(b, receipt, "", "2"));
             Assert.Equal(new[] { "M", "P", "" }, Payment(reg, museum)[..3]);
+        }
+
+        [Theory]
+        [InlineData(false, "Off_payment.aspx", "offline_payment_receipt.aspx")]
+        [InlineData(true, "offline_payment_museum.aspx", "offline_payment_receipt_museum.aspx")]
+        public async Task The_receipt_links_lead_to_the_error_page_once_the_session_expired(bool museum, string page, string receipt)
+        {
+            string reg = Booking(museum, "Cp Session Gone", 1, 0);
+            var b = await As("cp_deo", "Deo#pass11");
+            await Pay(b, page, reg);
+            await b.Get(receipt);
+            var (doc, url) = (b.Doc, b.Url);
+            Lapse(b, "ASP.NET_SessionId");
+            foreach (var link in new[] { "lnkEmail", "lnkSms" })
+            {
+                (b.Doc, b.Url) = (doc, url);
+                await b.Click(link);
+                Assert.Equal("RB-Error.aspx", b.Redirects[0]);
+            }
         }
 
         [Fact]
