@@ -20,22 +20,22 @@ namespace visitor_emanegment
         public code_src.tools Ot1 = new code_src.tools();
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            if (Request.IsAuthenticated)
             {
-                if (Request.IsAuthenticated)
+                if (Session["sn_reg_no"] == null)
                 {
-                    if (Session["sn_reg_no"] == null)
-                    {
-                        Response.Redirect("RB-Error.aspx", false);
-                        return;
-                    }
+                    Response.Redirect("RB-Error.aspx");
+                    return;
+                }
+                if (!IsPostBack)
+                {
                     bind_data();
                     btn_pay.Attributes.Add("onclick", "ContentPlaceHolder1_btn_pay.style.display = 'none';");
                 }
-                else
-                {
-                    Response.Redirect("RB-Error.aspx", false);
-                }
+            }
+            else
+            {
+                Response.Redirect("RB-Error.aspx");
             }
         }
         public void bind_data()
