@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -67,6 +69,13 @@ namespace visitor_tests
         void Lapse(Browser b, string cookie = ".RBVISIT")
         {
             foreach (System.Net.Cookie c in b.Cookies.GetCookies(new Uri(site.BaseUrl))) if (c.Name == cookie) c.Expired = true;
+        }
+
+        /// <summary>What the site has logged as errors so far (~/writereaddata/log).</summary>
+        string Errors()
+        {
+            string dir = Path.Combine(site.SiteRoot, "writereaddata", "log");
+            return Directory.Exists(dir) ? string.Concat(Directory.GetFiles(dir, "error_*").Select(File.ReadAllText)) : "";
         }
 
         /// <summary>The receipt popup: amount shown, then its e-mail and SMS links.</summary>
@@ -138,22 +147,39 @@ namespace visitor_tests
         }
 
         [Theory]
-        [InlineData(false, "Off_payment.aspx", "offline_payment_receipt.aspx")]
-        [InlineData(true, "offline_payment_museum.aspx", "offline_payment_receipt_museum.aspx")]
-        public async Task The_receipt_links_lead_to_the_error_page_once_the_session_expired(bool museum, string page, string receipt)
+        [InlineData(false, "Off_payment.aspx", "payment_receipt.aspx", "offline_payment_receipt.aspx")]
+        [InlineData(true, "offline_payment_museum.aspx", "payment_receipt_museum.aspx", "offline_payment_receipt_museum.aspx")]
+        public async Task The_receipt_links_lead_to_the_error_page_without_failing_once_the_session_expired(bool museum, string page, string pay, string receipt)
         {
             string reg = Booking(museum, "Cp Session Gone", 1, 0);
             var b = await As("cp_deo", "Deo#pass11");
             await Pay(b, page, reg);
+            Assert.Equal("Payment Success.", await Terminal(b, pay, "", "2"));
             await b.Get(receipt);
             var (doc, url) = (b.Doc, b.Url);
             Lapse(b, "ASP.NET_SessionId");
+            string errors = Errors();
             foreach (var link in new[] { "lnkEmail", "lnkSms" })
             {
                 (b.Doc, b.Url) = (doc, url);
                 await b.Click(link);
                 Assert.Equal("RB-Error.aspx", b.Redirects[0]);
             }
+            Assert.Equal(errors, Errors());
+        }
+
+        [Fact]
+        public async Task Cancelling_an_online_staff_payment_once_the_session_expired_leads_to_the_error_page_without_failing()
+        {
+            string reg = Booking(false, "Cp Cancel Late", 1, 0);
+            var b = await As("cp_deo", "Deo#pass11");
+            await Pay(b, "Off_payment.aspx", reg, "E");
+            Assert.Equal("payment_admin.aspx", b.Redirects[0]);
+            Lapse(b, "ASP.NET_SessionId");
+            string errors = Errors();
+            await b.Click("btn_cancel");
+            Assert.Equal("RB-Error.aspx", b.Redirects[0]);
+            Assert.Equal(errors, Errors());
         }
 
         [Fact]
