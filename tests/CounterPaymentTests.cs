@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -63,6 +65,19 @@ namespace visitor_tests
             return JsonDocument.Parse(await resp.Content.ReadAsStringAsync()).RootElement.GetProperty("d").GetString();
         }
 
+        /// <summary>The sign-in (.RBVISIT) or the session lapses, as after its timeout, while the page stays open in the browser.</summary>
+        void Lapse(Browser b, string cookie = ".RBVISIT")
+        {
+            foreach (System.Net.Cookie c in b.Cookies.GetCookies(new Uri(site.BaseUrl))) if (c.Name == cookie) c.Expired = true;
+        }
+
+        /// <summary>What the site has logged as errors so far (~/writereaddata/log).</summary>
+        string Errors()
+        {
+            string dir = Path.Combine(site.SiteRoot, "writereaddata", "log");
+            return Directory.Exists(dir) ? string.Concat(Directory.GetFiles(dir, "error_*").Select(File.ReadAllText)) : "";
+        }
+
         /// <summary>The receipt popup: amount shown, then its e-mail and SMS links.</summary>
         async Task Receipt(Browser b, string page, string reg, string amount)
         {
@@ -116,6 +131,68 @@ namespace visitor_tests
             Assert.Equal("Payment Success.", await Terminal(b, "payment_receipt.aspx", "RC=00&RRN=401100000003&IN=00005000", "1"));
             Assert.Equal("Payment already received", await Terminal(b, "payment_receipt.aspx", "RC=00&RRN=401100000004&IN=00005000", "1"));
             Assert.Equal(new[] { "M", "S", "50", "RC=00&RRN=401100000003&IN=00005000" }, Payment(reg, false));
+        }
+
+        [Theory]
+        [InlineData(false, "Off_payment.aspx", "payment_receipt.aspx")]
+        [InlineData(true, "offline_payment_museum.aspx", "payment_receipt_museum.aspx")]
+        public async Task A_counter_payment_made_after_the_sign_in_lapsed_is_not_recorded(bool museum, string page, string receipt)
+        {
+            string reg = Booking(museum, "Cp Lapsed", 2, 0);
+            var b = await As("cp_deo", "Deo#pass11");
+            await Pay(b, page, reg);
+            Lapse(b);
+            Assert.Equal("Error Occured while payment", await Terminal(b, receipt, "", "2"));
+            Assert.Equal(new[] { "M", "P", "" }, Payment(reg, museum)[..3]);
+        }
+
+        [Theory]
+        [InlineData(false, "Off_payment.aspx", "payment_receipt.aspx", "offline_payment_receipt.aspx")]
+        [InlineData(true, "offline_payment_museum.aspx", "payment_receipt_museum.aspx", "offline_payment_receipt_museum.aspx")]
+        public async Task The_receipt_links_lead_to_the_error_page_without_failing_once_the_session_expired(bool museum, string page, string pay, string receipt)
+        {
+            string reg = Booking(museum, "Cp Session Gone", 1, 0);
+            var b = await As("cp_deo", "Deo#pass11");
+            await Pay(b, page, reg);
+            Assert.Equal("Payment Success.", await Terminal(b, pay, "", "2"));
+            await b.Get(receipt);
+            var (doc, url) = (b.Doc, b.Url);
+            Lapse(b, "ASP.NET_SessionId");
+            string errors = Errors();
+            foreach (var link in new[] { "lnkEmail", "lnkSms" })
+            {
+                (b.Doc, b.Url) = (doc, url);
+                await b.Click(link);
+                Assert.Equal("RB-Error.aspx", b.Redirects[0]);
+            }
+            Assert.Equal(errors, Errors());
+        }
+
+        [Fact]
+        public async Task Cancelling_an_online_staff_payment_once_the_session_expired_leads_to_the_error_page_without_failing()
+        {
+            string reg = Booking(false, "Cp Cancel Late", 1, 0);
+            var b = await As("cp_deo", "Deo#pass11");
+            await Pay(b, "Off_payment.aspx", reg, "E");
+            Assert.Equal("payment_admin.aspx", b.Redirects[0]);
+            Lapse(b, "ASP.NET_SessionId");
+            string errors = Errors();
+            await b.Click("btn_cancel");
+            Assert.Equal("RB-Error.aspx", b.Redirects[0]);
+            Assert.Equal(errors, Errors());
+        }
+
+        [Fact]
+        public async Task The_museum_counter_search_shows_nothing_once_the_sign_in_lapsed()
+        {
+            string reg = Booking(true, "Cp Lapsed Search", 1, 0);
+            var b = await As("cp_deo", "Deo#pass11");
+            await b.Get("offline_payment_museum.aspx");
+            b.Set("txt_reg_no", reg);
+            Lapse(b);
+            await b.Click("btn_search");
+            Assert.Equal("Error.aspx", b.Redirects[0]);
+            Assert.DoesNotContain(reg, b.Html);
         }
 
         [Fact]
