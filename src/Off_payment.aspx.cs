@@ -16,7 +16,6 @@ namespace visitor_emanegment
        
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] s = Roles.GetRolesForUser();
                 if (Request.IsAuthenticated == true)

@@ -18,9 +18,8 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            // Only the first GET does the role check and reads a gateway reply, so postbacks from
-            // the search and update buttons skip both.
-            if (!IsPostBack)
+            // Every request, postbacks from the search and update buttons included, gets the role
+            // check; only the gateway's reply carries "encdata".
             {
                 string[] UserRoles = System.Web.Security.Roles.GetRolesForUser();
                 if (Request.IsAuthenticated)

@@ -37,7 +37,6 @@ public class payment_re_verification_museum1 : System.Web.UI.Page
     #region Page Load
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!IsPostBack)
         {
             string[] r;
             r = System.Web.Security.Roles.GetRolesForUser();

@@ -19,7 +19,6 @@ namespace visitor_emanegment
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
             {
                 string[] userRoles = System.Web.Security.Roles.GetRolesForUser();
                 if (Request.IsAuthenticated)

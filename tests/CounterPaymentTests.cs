@@ -182,12 +182,14 @@ namespace visitor_tests
             Assert.Equal(errors, Errors());
         }
 
-        [Fact]
-        public async Task The_museum_counter_search_shows_nothing_once_the_sign_in_lapsed()
+        [Theory]
+        [InlineData(false, "Off_payment.aspx")]
+        [InlineData(true, "offline_payment_museum.aspx")]
+        public async Task The_counter_search_shows_nothing_once_the_sign_in_lapsed(bool museum, string page)
         {
-            string reg = Booking(true, "Cp Lapsed Search", 1, 0);
+            string reg = Booking(museum, "Cp Lapsed Search " + museum, 1, 0);
             var b = await As("cp_deo", "Deo#pass11");
-            await b.Get("offline_payment_museum.aspx");
+            await b.Get(page);
             b.Set("txt_reg_no", reg);
             Lapse(b);
             await b.Click("btn_search");

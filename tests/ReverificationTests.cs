@@ -123,6 +123,23 @@ namespace visitor_tests
             Assert.DoesNotContain(reg, site.Sms());
         }
 
+        [Theory]
+        [InlineData("payment_re_verification.aspx")]
+        [InlineData("payment_re_verification_museum.aspx")]
+        [InlineData("payment_re_verification_museum.2.aspx")]
+        public async Task A_search_sent_after_the_sign_in_lapsed_goes_to_the_error_page(string page)
+        {
+            string reg = MuseumBooking("Rv Lapsed " + page.Length, "98300002" + page.Length);
+            var b = await Staff();
+            await b.Get(page);
+            if (b.Find("ddl_visit_type") != null) b.Set("ddl_visit_type", "M");
+            b.Set("txtRegNo", reg);
+            foreach (System.Net.Cookie c in b.Cookies.GetCookies(new Uri(site.BaseUrl))) c.Expired = c.Name == ".RBVISIT" || c.Expired;
+            await b.Click("btnSearch");
+            Assert.Equal("Error.aspx", b.Redirects[0]);
+            Assert.DoesNotContain(reg, b.Html);
+        }
+
         [Fact]
         public async Task Update_all_pending_walks_every_pending_online_payment_through_the_bank()
         {
