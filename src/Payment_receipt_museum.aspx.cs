@@ -42,8 +42,9 @@ namespace visitor_emanegment
         {
             try
             {
-                // The same sign-in check as Page_Load: only signed-in staff record a payment.
-                if (!HttpContext.Current.Request.IsAuthenticated)
+                // Only signed-in staff of the counter page that opens this one (offline_payment_museum)
+                // record a payment; a visitor's citizen ticket has none of these roles.
+                if (!new utility().allow_roles(new string[] { "admin", "user", "deo" }, System.Web.Security.Roles.GetRolesForUser()))
                 {
                     return "Error Occured while payment";
                 }

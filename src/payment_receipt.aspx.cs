@@ -91,8 +91,9 @@ namespace visitor_emanegment
         {
             try
             {
-                // The same sign-in check as Page_Load: only signed-in staff record a payment.
-                if (!System.Web.HttpContext.Current.Request.IsAuthenticated)
+                // Only signed-in staff of the counter page that opens this one (Off_payment) record
+                // a payment; a visitor's citizen ticket has none of these roles.
+                if (!new code_src.utility().allow_roles(new string[] { "admin", "user", "deo" }, System.Web.Security.Roles.GetRolesForUser()))
                 {
                     return "Error Occured while payment";
                 }

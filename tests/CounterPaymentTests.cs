@@ -143,6 +143,11 @@ namespace visitor_tests
             await Pay(b, page, reg);
             Lapse(b);
             Assert.Equal("Error Occured while payment", await Terminal(b, receipt, "", "2"));
+            var visitor = new Browser(site);
+            await visitor.Get("lansavia.aspx"); // then a visitor's citizen ticket on the same browser
+            await visitor.Click("lnk_status");
+            b.Cookies.Add(visitor.Cookies.GetCookies(new Uri(site.BaseUrl)));
+            Assert.Equal("Error Occured while payment", await Terminal(b, receipt, "", "2"));
             Assert.Equal(new[] { "M", "P", "" }, Payment(reg, museum)[..3]);
         }
 
