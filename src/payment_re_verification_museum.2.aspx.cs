@@ -376,7 +376,9 @@ public class payment_re_verification_museum1 : System.Web.UI.Page
             SqlCommand cmd = new SqlCommand();
             cmd.CommandText = @" select pd.RegNo
                               from payment_details pd 
-                              where pd.pay_status='P' and pay_mode='E'";
+                              where pd.pay_status='P' and pay_mode='E'
+                              union select RegNo from payment_details_museum
+                              where pay_status='P' and pay_mode='E'";
                               
             DataSet ds = Ou1.fillGridP(cmd);
             if (ds.Tables[0].Rows.Count > 0)

@@ -326,7 +326,9 @@ namespace visitor_emanegment
                 SqlCommand cmd = new SqlCommand();
                 cmd.CommandText = @" select pd.RegNo
                               from payment_details pd 
-                              where pd.pay_status='P' and pay_mode='E'";
+                              where pd.pay_status='P' and pay_mode='E'
+                              union select RegNo from payment_details_museum
+                              where pay_status='P' and pay_mode='E'";
                 DataSet res = Ou1.fillGridP(cmd);
                 if (res.Tables[0].Rows.Count > 0)
                 {

@@ -172,6 +172,22 @@ namespace visitor_tests
         }
 
         [Fact]
+        public async Task Update_all_pending_on_the_museum_pages_takes_museum_payments_too()
+        {
+            foreach (var page in new[] { "payment_re_verification_museum.aspx", "payment_re_verification_museum.2.aspx" })
+            {
+                string reg = MuseumBooking("Rv Museum All " + page.Length, "98300003" + page.Length);
+                site.BankPays(reg);
+                var b = await Staff();
+                await b.Get(page);
+                await b.Click("btnUpdateAllPending");
+                await Continue(b);
+                Assert.Contains("All pending request have been updated.", b.Text);
+                Assert.StartsWith("S,100,BR", Pay(reg));
+            }
+        }
+
+        [Fact]
         public async Task An_xml_file_from_the_bank_marks_a_payment_paid()
         {
             string reg = await Booking("Rv Xml Paid", "9830000005");
