@@ -119,14 +119,11 @@ namespace visitor_emanegment
            
             // The earliest waiting requests by waiting number are taken while their visitors, added
             // up in that order, fit the limit_remain places; none when the day is already full.
-            SqlCommand cmd = new SqlCommand(@"select registration_no from visitor_request_garden vr where slot_id in 
+            SqlCommand cmd = new SqlCommand(@"select registration_no from (select registration_no, waiting_no,
+            sum(visitor_no) over (order by waiting_no) visitors_upto from visitor_request_garden where slot_id in 
             (select  slot_id from slot_info_garden where
                         slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)
-            and waiting_approved='true' and approval is null
-            and (select sum(w.visitor_no) from visitor_request_garden w where w.slot_id in 
-            (select  slot_id from slot_info_garden where
-                        slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)
-            and w.waiting_approved='true' and w.approval is null and w.waiting_no <= vr.waiting_no) <= @limit_remain
+            and waiting_approved='true' and approval is null) w where visitors_upto <= @limit_remain
             order by waiting_no");
             cmd.Parameters.AddWithValue("@limit_remain", limit_remain);
             cmd.Parameters.AddWithValue("@waitingdatefrom", visitdate);

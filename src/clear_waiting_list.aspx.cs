@@ -116,7 +116,7 @@ namespace visitor_emanegment
            
             // The earliest waiting requests by waiting number are taken while their visitors, added
             // up in that order, fit the places left; none when the day is already full.
-            SqlCommand Cmd3 = new SqlCommand("select registration_no from visitor_request vr where slot_id in \r\n            (select  slot_id from slot_info where\r\n                        slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)\r\n            and waiting_approved='true' and approval is null\r\n            and (select sum(w.visitor_no) from visitor_request w where w.slot_id in \r\n            (select  slot_id from slot_info where\r\n                        slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)\r\n            and w.waiting_approved='true' and w.approval is null and w.waiting_no <= vr.waiting_no) <= @max_request_day\r\n            order by waiting_no");
+            SqlCommand Cmd3 = new SqlCommand("select registration_no from (select registration_no, waiting_no,\r\n            sum(visitor_no) over (order by waiting_no) visitors_upto from visitor_request where slot_id in \r\n            (select  slot_id from slot_info where\r\n                        slot_date_time >= @waitingdatefrom and slot_date_time < @waitingdateupto)\r\n            and waiting_approved='true' and approval is null) w where visitors_upto <= @max_request_day\r\n            order by waiting_no");
             Cmd3.Parameters.AddWithValue("@max_request_day", max_request_day);
             Cmd3.Parameters.AddWithValue("@waitingdatefrom", visit_date);
             Cmd3.Parameters.AddWithValue("@waitingdateupto", visit_date.AddDays(1));

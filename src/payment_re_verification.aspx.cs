@@ -58,7 +58,6 @@ namespace visitor_emanegment
                 // text before it.
                 string decrypted_reply = Ot1.Decrypt(textToDecrypt, Server.MapPath("key//RB-VISIT.key"));
                 string[] paymentResponce_Params = decrypted_reply.Split('|');
-                int checksum_at = decrypted_reply.LastIndexOf("|checkSum=");
 
                 string BankRefNo = "";
                 string reg_no = "";
@@ -92,7 +91,7 @@ namespace visitor_emanegment
 
                 // An empty rb_ref_no means the reply named no booking, and a checksum that does not
                 // match means the reply is not the bank's, so nothing is written to the database.
-                if (reg_no.Trim() != "" && checksum_at > 0 && string.Equals(decrypted_reply.Substring(checksum_at + 10).Trim(), Ou1.MD5CalcString(decrypted_reply.Substring(0, checksum_at)), StringComparison.OrdinalIgnoreCase))
+                if (reg_no.Trim() != "" && Ou1.checksum_matches(decrypted_reply))
                 {
                     bool is_series_change = payement_update(BankRefNo, Convert.ToDouble(amount), reg_no, status);
                     // A null "UpdateAll" means a single booking was re-checked, so the result is

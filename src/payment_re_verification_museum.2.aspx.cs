@@ -73,7 +73,6 @@ public class payment_re_verification_museum1 : System.Web.UI.Page
             string enkey = System.Web.HttpContext.Current.Request.Form["encdata"];
             string decrypted = Ot1.Decrypt(enkey, Server.MapPath("key//RB-VISIT.key"));
             string[] responsedata = decrypted.Split('|');
-            int checksum_at = decrypted.LastIndexOf("|checkSum=");
             string sbino = string.Empty;
             string regno = string.Empty;
             string tot = string.Empty;
@@ -99,7 +98,7 @@ public class payment_re_verification_museum1 : System.Web.UI.Page
             }
             #endregion
             #region vaidate key and update visit db
-            if (regno.Trim() != "" && checksum_at > 0 && string.Equals(decrypted.Substring(checksum_at + 10).Trim(), Ou1.MD5CalcString(decrypted.Substring(0, checksum_at)), StringComparison.OrdinalIgnoreCase))
+            if (regno.Trim() != "" && Ou1.checksum_matches(decrypted))
             {
                 bool updated = payement_update(sbino, Convert.ToDouble(tot), regno, stat);
                     #region further process

@@ -48,7 +48,6 @@ namespace visitor_emanegment
             {
                 string encData = System.Web.HttpContext.Current.Request.Form["encdata"];
                 String decryptedData = Ot1.Decrypt(encData, Server.MapPath("key//RB-VISIT.key"));
-                int checksum_at = decryptedData.LastIndexOf("|checkSum=");
 
                 string[] decryptRes = decryptedData.Split('|');
                 string BANK_REF_NO = string.Empty;
@@ -78,7 +77,7 @@ namespace visitor_emanegment
                         }
                     }
                 }
-                if (RB_REF_NO.Trim() != "" && checksum_at > 0 && string.Equals(decryptedData.Substring(checksum_at + 10).Trim(), Ou1.MD5CalcString(decryptedData.Substring(0, checksum_at)), StringComparison.OrdinalIgnoreCase))
+                if (RB_REF_NO.Trim() != "" && Ou1.checksum_matches(decryptedData))
                 {
                     bool return_res = payement_update(BANK_REF_NO, Convert.ToDouble(Amount), RB_REF_NO, status);
                     if (Session["UpdateAll"] == null)

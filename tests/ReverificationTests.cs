@@ -134,7 +134,7 @@ namespace visitor_tests
             await b.Get(page);
             if (b.Find("ddl_visit_type") != null) b.Set("ddl_visit_type", "M");
             b.Set("txtRegNo", reg);
-            foreach (System.Net.Cookie c in b.Cookies.GetCookies(new Uri(site.BaseUrl))) c.Expired = c.Name == ".RBVISIT" || c.Expired;
+            b.Cookies.GetCookies(b.Url)[".RBVISIT"].Expired = true;
             await b.Click("btnSearch");
             Assert.Equal("Error.aspx", b.Redirects[0]);
             Assert.DoesNotContain(reg, b.Html);

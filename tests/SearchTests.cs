@@ -215,9 +215,7 @@ namespace visitor_tests
             string name = Uniq("Signed Out"), reg = Book(true, name)[0];
             var b = await Staff("admin");
             await b.Get("modify_visitor_museum.aspx");
-            var (url, html, doc) = (b.Url, b.Html, b.Doc);
-            await b.Get("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
-            (b.Url, b.Html, b.Doc) = (url, html, doc);
+            await b.Fetch("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
             b.FollowRedirects = false;
             b.Set("txt_reg_no", reg).Set("txt_name_search", "");
             await b.Click("btn_search");

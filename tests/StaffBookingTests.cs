@@ -166,9 +166,7 @@ namespace visitor_tests
         {
             var b = await As("sb_user", "User#pass11");
             await b.Get("norsatix-visit_booking_status.aspx");
-            var (url, html, doc) = (b.Url, b.Html, b.Doc);
-            await b.Get("ZALVALIN/Sign_Out.aspx");
-            (b.Url, b.Html, b.Doc) = (url, html, doc);
+            await b.Fetch("ZALVALIN/Sign_Out.aspx");
             b.Set("txt_visit_date", Dmy(Day(5)));
             await b.PostBack("txt_visit_date");
             Assert.Equal("Error.aspx", b.Redirects.FirstOrDefault());
@@ -211,9 +209,7 @@ namespace visitor_tests
                 await a.Click("btnOK");
                 a.Set("chkActiveIdle_0", "on");
             }
-            var (url, html, doc) = (a.Url, a.Html, a.Doc);
-            await a.Get("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
-            (a.Url, a.Html, a.Doc) = (url, html, doc);
+            await a.Fetch("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
             a.FollowRedirects = false;
             await a.Click(box != null ? "btnSubmit" : "btn_next");
             Assert.Equal(new[] { "Error.aspx" }, a.Redirects);

@@ -245,9 +245,7 @@ namespace visitor_tests
             var v = Request(s, Slot(s, d.AddHours(10)), "true");
             var b = await Staff();
             await b.Get(page);
-            var (url, html, doc) = (b.Url, b.Html, b.Doc);
-            await b.Get("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
-            (b.Url, b.Html, b.Doc) = (url, html, doc);
+            await b.Fetch("ZALVALIN/Sign_Out.aspx");   // in another tab, leaving the page open
             b.FollowRedirects = false;
             b.Set("txt_dob", Dmy(d));
             await b.Click("btn_search");

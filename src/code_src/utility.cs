@@ -147,6 +147,13 @@ namespace code_src
                 return hex(md5.ComputeHash(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
         }
 
+        /// <summary>True when a bank reply ends in "|checkSum=" and the MD5CalcString of the text before it.</summary>
+        public bool checksum_matches(string reply)
+        {
+            int at = reply.LastIndexOf("|checkSum=");
+            return at > 0 && string.Equals(reply.Substring(at + 10).Trim(), MD5CalcString(reply.Substring(0, at)), StringComparison.OrdinalIgnoreCase);
+        }
+
         private string stored_pwd(Guid userId)
         {
             SqlCommand cmd = new SqlCommand("select Password from aspnet_Membership where UserId = @userid");
